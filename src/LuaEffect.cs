@@ -1,0 +1,45 @@
+using UnityEngine;
+using LuaInterface;
+
+public class LuaEffect : BaseEffect {
+	private LuaTable luaTable;
+	private LuaFunction enterFun;
+	
+	public LuaEffect (string eId) : base(eId) {
+		
+	}
+
+	public void setLuaTable(LuaTable lt){
+		luaTable = lt;
+
+		// Passes the table itself as the first argument, matching Lua's method-call convention.
+		luaTable.GetLuaFunction("setEid").Call (luaTable, eId);
+	}
+	
+	protected override void initEffectPos (ThingPlayer self, ThingPlayer targetPlayer, VecData pos, VecData rot = null, VecData scale = null) {
+		base.initEffectPos (self, targetPlayer, pos, rot, scale);
+		
+		luaTable.GetLuaFunction ("setAvatar").Call (luaTable, avatar);
+		luaTable.GetLuaFunction ("initEffectPos").Call (luaTable, self, targetPlayer, pos, rot, scale);
+	}
+	
+	public override void onEnterFrame() {
+		base.onEnterFrame ();
+		
+		// The per-frame Lua function is looked up once and cached.
+		if (enterFun == null) {
+			enterFun = luaTable.GetLuaFunction ("onEnterFrame");
+		}
+		enterFun.Call (luaTable);
+		
+	}
+	
+	public override void disposeObject () {
+		base.disposeObject ();
+		if (luaTable != null) {
+			luaTable.Dispose ();
+			luaTable = null;
+		}
+	}
+	
+}
