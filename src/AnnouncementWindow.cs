@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using com.game.manager;
-using com.game.data;
-using Cross;
-using com.net.http;
-using main;
 
 
 

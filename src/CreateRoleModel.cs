@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using com.game.module.Avatar;
-using com.game.module.effect;
 
 /// <summary>
 /// Singleton. Holds the three class models of the create-role asset, switches between them, and
@@ -404,7 +403,7 @@ public class CreateRoleModel
 
         if (listenerList != null)
         {
-            for (int i = 1; i < listenerList.Count; i++)
+            for (int i = 0; i < listenerList.Count; i++)
             {
                 listenerList[i].onExitAnimation = null;
             }

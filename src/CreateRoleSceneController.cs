@@ -1,7 +1,5 @@
 using UnityEngine;
 using com.game.manager;
-using com.game.module.test;
-using com.game.module.effect;
 using System;
 
 /// <summary>

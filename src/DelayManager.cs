@@ -63,8 +63,7 @@ public class DelayManager
             objList.RemoveAt(0);
         }
 
-        // The effect list uses INTERVAL as well; INTERVAL2 is not read.
-        if (Time.realtimeSinceStartup - lastTime2 > INTERVAL && effectList.Count > 0)
+        if (Time.realtimeSinceStartup - lastTime2 > INTERVAL2 && effectList.Count > 0)
         {
             lastTime2 = Time.realtimeSinceStartup;
             vc = effectList[0];

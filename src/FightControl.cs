@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using LuaInterface;
 using UnityEngine;
 using System;
+using dalvanex.util;
 
 /// <summary>
 /// Drives the local player's skill use: gating, target checks, moving or rushing into range, area
@@ -31,7 +32,7 @@ public class FightControl
 	/// </summary>
 	private int _attack_step = 1;
 
-	private float _lastBaseAttack;//最后一次普攻时间
+	private float _lastBaseAttack = -1;//最后一次普攻时间
 
 	private int _nextSkill;
 
@@ -229,9 +230,7 @@ public class FightControl
 					return;
 				}
 				
-				// findWhenOutRange lands in doAttack's isAuto parameter and true lands in
-				// findWhenOutRange, so argument positions matter here.
-				doAttack(id, vo, target, findWhenOutRange, true, false);
+				doAttack(id, vo, target, isAuto, findWhenOutRange, needShowTip);
 			}
 		}
 	}
@@ -268,8 +267,6 @@ public class FightControl
 		if (vo.data.isBaseSkill){
 			float time = Time.realtimeSinceStartup - _lastBaseAttack;
 
-			// _lastBaseAttack is never set to -1 by the shown code; its field default is 0, so the
-			// first base attack goes through the interval check.
 			if (_lastBaseAttack == -1)
 			{
 				//首次出

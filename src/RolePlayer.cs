@@ -353,8 +353,8 @@ public class RolePlayer : UserPlayer {
                 {
                     //计算与射线方向相交三角形碰撞墙的位置
                     Line2D line1 = Scene3DControl.getInstance().rayCrossLastLine(cp, oCell.cell, tempVec3, len);
-                    Line2D line2 = Scene3DControl.getInstance().rayCrossLastLine(cp, oCell.cell, tempVec3, len);
-                    Line2D line3 = Scene3DControl.getInstance().rayCrossLastLine(cp, oCell.cell, tempVec3, len);
+                    Line2D line2 = Scene3DControl.getInstance().rayCrossLastLine(cp, oCell.cell, rotateLeftV, len);
+                    Line2D line3 = Scene3DControl.getInstance().rayCrossLastLine(cp, oCell.cell, rotateRightV, len);
                     List<Line2D> lineList = new List<Line2D>();
                     addToLineList(lineList,line1);
                     addToLineList(lineList, line2);
@@ -484,12 +484,12 @@ public class RolePlayer : UserPlayer {
                 if (targetCell.links[i] == -1)
                 {
                     Vector2 cutDir = MathUtil.getLineNormal(_points[i], _points[(i + 1)%3]);
-                    vDir.Set(next.x - _points[i].x, next.y - _points[i].y);
+                    vDir.Set(next.x - _points[i].x, next.z - _points[i].y);
                     float tempDot = MathUtil.dotVector2(cutDir, vDir);
                     if (tempDot < 0)
                     {
                         next.x = next.x - cutDir.x * tempDot;
-                        next.y = next.y - cutDir.y * tempDot;
+                        next.z = next.z - cutDir.y * tempDot;
                         break;
                     }
                 }
@@ -1174,8 +1174,8 @@ public class RolePlayer : UserPlayer {
         }
         else
         {
-            // The Vector2 conversion takes x and y, so this distance ignores z.
-            float distLast = UnityEngine.Vector2.Distance(_lastSendPoints[_lastSendPoints.Count-1], currentPoint);
+            Vector3 lastP = _lastSendPoints[_lastSendPoints.Count-1];
+            float distLast = UnityEngine.Vector2.Distance(new Vector2(lastP.x, lastP.z), new Vector2(currentPoint.x, currentPoint.z));
             if (distLast < 5)
             {
                 base.stopMove(isNow, true);
@@ -1249,7 +1249,7 @@ public class RolePlayer : UserPlayer {
     public void serverStartCollect(long targetId)
     {
 
-        ac.setActionState(Action.ST5, true, true);
+        ac.setActionState(ActionState.ST5, true, true);
         forceUpdate(Model_actName.ST7, false);
         MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("Lua_CollectWindow", BaseWinShowVo.SHOW, targetId));
     }

@@ -1,0 +1,4 @@
+/// <summary>A buff on a thing (passed through to the buff handlers).</summary>
+public class BuffVo
+{
+}

@@ -1,0 +1,6 @@
+public class FirstConfigStruct
+{
+    public string fileName;
+    public int type;
+    public int stage;
+}

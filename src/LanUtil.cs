@@ -1,0 +1,22 @@
+/// <summary>
+/// Texts from the language table (Lua config "language", keyed by id).
+/// </summary>
+public class LanUtil
+{
+    public static string getValue(int id)
+    {
+        return LuaConfigUtil.getConfigString("language", id.ToString()) ?? "";
+    }
+
+    public static string StringProfile(string[] arr)
+    {
+        return string.Concat(arr);
+    }
+
+    public static string formateStr(string[] arr)
+    {
+        object[] args = new object[arr.Length - 1];
+        System.Array.Copy(arr, 1, args, 0, args.Length);
+        return string.Format(arr[0], args);
+    }
+}

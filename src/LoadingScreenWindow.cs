@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary>The loading screen: shows a LoadingScreenData's tip and current/total.</summary>
+public class LoadingScreenWindow : Window
+{
+    public TextField txtTip;
+    public TextField txtProgress;
+
+    public LoadingScreenWindow()
+    {
+        _showBg = false;
+        _showClose = false;
+        _isModel = false;
+    }
+
+    protected override void buildShowItem()
+    {
+        base.buildShowItem();
+        txtTip = UICreate.createLabel(content, "", 0, -250, 800, 30, 22);
+        txtProgress = UICreate.createLabel(content, "", 0, -290, 200, 30, 22);
+    }
+
+    protected override void doShowData(object val)
+    {
+        LoadingScreenData d = val as LoadingScreenData;
+        if (d == null) return;
+        txtTip.text = d.tip;
+        txtProgress.text = d.current + "/" + d.total;
+    }
+}

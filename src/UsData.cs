@@ -1,0 +1,6 @@
+/// <summary>The data of a player.</summary>
+public class UsData : AnimalData
+{
+    public int lvl;
+    public PlayerStateVo curState = new PlayerStateVo();
+}

@@ -1,0 +1,4 @@
+// Stands in for NGUI's UIFont (a type only).
+using UnityEngine;
+
+public class UIFont : MonoBehaviour { }

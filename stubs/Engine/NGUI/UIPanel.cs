@@ -1,0 +1,7 @@
+// Stands in for NGUI's UIPanel: stores its depth.
+using UnityEngine;
+
+public class UIPanel : MonoBehaviour
+{
+    public int depth;
+}
