@@ -165,8 +165,7 @@ public class ActingManager {
         }
         else
         {
-            // Only type 1 entries are requested here. checkAllLoadedStart still waits on every
-            // entry, so any other type in the list keeps the cutscene from starting.
+            // Only type 1 entries are requested here, and only they are waited on.
             for (int i = 0; i < preLoadList.Count; i++)
             {
                 if (preLoadList[i].type == 1)
@@ -197,7 +196,7 @@ public class ActingManager {
         bool isAllLoaded = true;
         for (int i = 0; i < preLoadList.Count; i++)
         {
-            if (!loadedDic.ContainsKey(preLoadList[i].resName))
+            if (preLoadList[i].type == 1 && !loadedDic.ContainsKey(preLoadList[i].resName))
             {
                 isAllLoaded = false;
                 break;

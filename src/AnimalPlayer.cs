@@ -63,7 +63,7 @@ public class AnimalPlayer : ThingPlayer
         curAction = act;
     }
 
-    // Plays action (actTime ms), then endAct.
+    // Plays action for actTime ms, then endAct.
     public void setAction(int action, string actionName, int actTime, int endAct, string endActionName)
     {
         curAction = action;

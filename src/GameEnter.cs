@@ -15,5 +15,6 @@ public class GameEnter : MonoBehaviour
     {
         FrameTimerManager.getInstance().onEnterFrame();
         ThingUtil.instance.frameScript(Time.deltaTime);
+        EffectManager.getInstance().onEnterFrame();
     }
 }

@@ -167,6 +167,9 @@ public class LoadManager
         }
     }
 
+    /// <summary>
+    /// A caller without an error callback gets its complete callback with no result.
+    /// </summary>
     private void fail(LoadRequest lr)
     {
         for (int i = 0; i < lr.callers.Count; i++)
@@ -174,6 +177,10 @@ public class LoadManager
             if (lr.callers[i].error != null)
             {
                 lr.callers[i].error(lr);
+            }
+            else if (lr.callers[i].complete != null)
+            {
+                lr.callers[i].complete(lr, lr.callers[i].param);
             }
         }
     }

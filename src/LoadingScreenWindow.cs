@@ -3,8 +3,8 @@ using UnityEngine;
 /// <summary>The loading screen: shows a LoadingScreenData's tip and current/total.</summary>
 public class LoadingScreenWindow : Window
 {
-    public TextField txtTip;
-    public TextField txtProgress;
+    private TextField txtTip;
+    private TextField txtProgress;
 
     public LoadingScreenWindow()
     {

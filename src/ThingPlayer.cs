@@ -26,6 +26,11 @@ public class ThingPlayer
         set { _data = value; }
     }
 
+    public GameObject avatar
+    {
+        get { return _avatar; }
+    }
+
     public Vector3 currentPoint
     {
         get { return _currentPoint; }
@@ -93,6 +98,7 @@ public class ThingPlayer
 
     public virtual void dispose()
     {
+        EffectManager.getInstance().checkDisposeEffect(this);
         clearRes();
         Object.Destroy(root);
     }

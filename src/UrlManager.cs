@@ -39,6 +39,11 @@ public class UrlManager
         return path + ".unity3d";
     }
 
+    public static string ModelPath(string name, string folder)
+    {
+        return fixFileSuffix("/model" + folder + "/" + name);
+    }
+
     public static string GetAudioPath(string name)
     {
         return fixFileSuffix("/audio/" + name);

@@ -25,7 +25,7 @@ namespace com.game.manager
             MsgUtil.addEventListener("WIN_SHOW_HIDE", onShowHide);
         }
 
-        public Window getWindow(string type)
+        private Window getWindow(string type)
         {
             Window win;
             if (!wins.TryGetValue(type, out win))

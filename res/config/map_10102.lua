@@ -27,7 +27,7 @@ map_10102 = {
 	monsters = {
 		{id = 30001, objId = 1001, x = 800, y = 0, z = 300, dir = 90, collect = 1},
 		{id = 20001, objId = 1002, x = 1500, y = 0, z = 800, dir = 180, collect = 0},
-		{id = 20001, objId = 1003, x = 500, y = 0, z = 1700, dir = 270, collect = 0},
+		{id = 20003, objId = 1003, x = 500, y = 0, z = 1700, dir = 270, collect = 0},
 		{id = 20002, objId = 1004, x = 3500, y = 200, z = 500, dir = 180, collect = 0},
 	},
 }

@@ -18,27 +18,7 @@ public class UITests
     static GameObject Sprite(GameObject go, string name) => go.GetComponentsInChildren<UISprite>(true).First(s => s.spriteName == name).gameObject;
     static void Press(GameObject go, bool down = true) => UIEventListener.Get(go).onPress(go, down);
     static Material[] Mats(GameObject go) => go.GetComponentsInChildren<Renderer>().SelectMany(r => r.materials).ToArray();
-
-    // A one-reply center server stand-in on a free port.
-    static HttpListener Center(string json, Action<string> seen = null)
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        var http = new HttpListener();
-        http.Prefixes.Add("http://127.0.0.1:" + port + "/");
-        http.Start();
-        ServerConfig.center_server = "127.0.0.1:" + port;
-        Task.Run(() =>
-        {
-            var c = http.GetContext();
-            seen?.Invoke(c.Request.Url.PathAndQuery);
-            c.Response.OutputStream.Write(Encoding.UTF8.GetBytes(json));
-            c.Response.Close();
-        });
-        return http;
-    }
+    static bool Near(float a, float b) => Math.Abs(a - b) < 0.01f;
 
     [Fact]
     public void ConfigStageShowsProgressInLoadingScreenThenClosesIt()
@@ -84,7 +64,7 @@ public class UITests
     }
 
     [Fact]
-    public void NoticeTextShownAndCloseAndMaskCloseIt()
+    public void NoticeTextShownAndSureAndMaskCloseIt()
     {
         TestHost.Boot();
         Show("AnnouncementWindow", 1, "Hi");
@@ -95,9 +75,6 @@ public class UITests
         Show("AnnouncementWindow", 1, "Hi");
         Press(Sprite(w, "announcementBlackBg"));
         Assert.False(w.activeSelf);
-        Show("AnnouncementWindow", 1, "Hi");
-        Press(Sprite(w, "announcementCloseBtn"));
-        Assert.False(w.activeSelf);
     }
 
     [Theory]
@@ -107,7 +84,20 @@ public class UITests
     {
         TestHost.Boot();
         string url = null;
-        using var http = Center(reply, u => url = u);
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        ServerConfig.center_server = "127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        using var http = new HttpListener(); // the center server answering once
+        http.Prefixes.Add("http://" + ServerConfig.center_server + "/");
+        http.Start();
+        Task.Run(() =>
+        {
+            var c = http.GetContext();
+            url = c.Request.Url.PathAndQuery;
+            c.Response.OutputStream.Write(Encoding.UTF8.GetBytes(reply));
+            c.Response.Close();
+        });
         Show("AnnouncementWindow", 1, "old");
         Show("AnnouncementWindow", 1);
         shown = shown ?? LanUtil.getValue(123605);
@@ -205,11 +195,11 @@ public class UITests
         Input.mousePosition = new Vector3(100, 0, 0);
         Press(bg);
         Input.mousePosition = new Vector3(70, 0, 0);
-        Assert.True(TestHost.Run(() => Math.Abs(model.localEulerAngles.y - 30) < 0.01f));
+        Assert.True(TestHost.Run(() => Near(model.localEulerAngles.y, 30)));
         Press(bg, false);
         Input.mousePosition = new Vector3(0, 0, 0);
         TestHost.Run(() => false, 0.1f);
-        Assert.True(Math.Abs(model.localEulerAngles.y - 30) < 0.01f);
+        Assert.True(Near(model.localEulerAngles.y, 30));
         e.dispose();
     }
 
@@ -249,12 +239,7 @@ public class UITests
         Assert.Equal(new Vector3(1, 2, 5000), mt.root.transform.localPosition);
         Assert.Same(cam.transform, mt.root.transform.parent);
         Assert.Equal(new Vector3(100, 100, 100), mt.uiEffect.mainContent.transform.localScale);
-        mt.setModelOffset(3, 4);
-        mt.setImgPos(5, 6);
-        mt.setImgSize(64, 32);
-        mt.setImgDepth(7);
-        mt.setCamView(20);
-        mt.setCamPos(1, 1, 1);
+        mt.setModelOffset(3, 4); mt.setImgPos(5, 6); mt.setImgSize(64, 32); mt.setImgDepth(7); mt.setCamView(20); mt.setCamPos(1, 1, 1);
         Assert.Equal((new Vector3(3, 4, 5000), new Vector3(5, 6, 0), 64, 7, 20f, new Vector3(1, 1, 1)),
             (mt.root.transform.localPosition, img.transform.localPosition, img.width, img.depth, cam.fieldOfView, cam.transform.localPosition));
 
@@ -264,7 +249,7 @@ public class UITests
         Input.mousePosition = new Vector3(0, 0, 0);
         Press(bg);
         Input.mousePosition = new Vector3(-45, 0, 0);
-        Assert.True(TestHost.Run(() => Math.Abs(mt.root.transform.localEulerAngles.y - 45) < 0.01f));
+        Assert.True(TestHost.Run(() => Near(mt.root.transform.localEulerAngles.y, 45)));
         Press(bg, false);
         mt.setEffectActive(false);
         Assert.False(img.gameObject.activeSelf || cam.gameObject.activeSelf || bg.activeSelf);

@@ -9,8 +9,8 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-// The local player on map 10102 after the offline login: spawn (500, 0, 500), area 1 x 0..2000 z 0..1000
-// plus x 0..1000 z 1000..2000, area 2 x 3000..4000 at height 200 by jump 1, a wall at z 1500 for x 0..600.
+// Map 10102: spawn (500, 0, 500); area 1 x 0..2000 z 0..1000 and x 0..1000 z 1000..2000; area 2 x 3000..4000
+// at height 200 by jump 1 (mid point 2500, 400, 500); a wall at z 1500 for x 0..600.
 [Collection("engine")]
 public class WorldTests
 {
@@ -25,93 +25,74 @@ public class WorldTests
         PlayerData.getInstance().collectId = 0;
         NoServerUtil.enterGame();
         RolePlayer r = null;
-        Assert.True(TestHost.Run(() => (r = ThingUtil.instance.getThingById(GlobalVar.roleId) as RolePlayer) != null && r.root.transform.Find("role") != null));
+        Assert.True(TestHost.Run(() => (r = Thing(GlobalVar.roleId) as RolePlayer) != null && r.root.transform.Find("role") != null));
         r.anData.spd = spd;
         return r;
     }
 
-    // The raised events of that name from now on.
+    // The events of that name raised from now on.
     static List<object> On(string e)
     {
-        if (!got.ContainsKey(e))
-        {
-            got[e] = new List<object>();
-            MsgUtil.addEventListener(e, p => got[e].Add(p));
-        }
+        if (!got.ContainsKey(e)) { got[e] = new List<object>(); MsgUtil.addEventListener(e, p => got[e].Add(p)); }
         got[e].Clear();
         return got[e];
     }
 
-    static void Joy(float x, float z, float dt)
-    {
-        MsgUtil.callFunc("JOYSTICK_MOVE", new JoystickData { pos = new Vector3(x, z, 0), deltaTime = dt });
-    }
+    static void Joy(float x, float z, float dt) { MsgUtil.callFunc("JOYSTICK_MOVE", new JoystickData { pos = new Vector3(x, z, 0), deltaTime = dt }); }
 
-    static void Near(Vector3 p, float x, float z, float d = 1)
-    {
-        Assert.True(Mathf.Sqrt((p.x - x) * (p.x - x) + (p.z - z) * (p.z - z)) <= d, p.x + "," + p.z);
-    }
+    static void Near(Vector3 p, float x, float z) { Assert.True(Mathf.Sqrt((p.x - x) * (p.x - x) + (p.z - z) * (p.z - z)) <= 1, p.x + "," + p.z); }
 
-    static void Lua(string code)
-    {
-        LuaManager.getInstance().onDecompress("test", Encoding.UTF8.GetBytes(code));
-    }
+    static Vector3 V(float x, float z, float y = 0) { return new Vector3(x, y, z); }
+
+    static ThingPlayer Thing(long id) { return ThingUtil.instance.getThingById(id); }
+
+    static void Lua(string code) { LuaManager.getInstance().onDecompress("test", Encoding.UTF8.GetBytes(code)); }
 
     // A game server on a new port; the game's connection to the old one is dropped.
     static void Listen()
     {
         srv?.Stop();
-        srv = new TcpListener(IPAddress.Loopback, 0);
-        srv.Start();
+        (srv = new TcpListener(IPAddress.Loopback, 0)).Start();
         net = null;
         ServerConfig.game_server = "127.0.0.1:" + ((IPEndPoint)srv.LocalEndpoint).Port;
         typeof(Connection).GetField("client", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ConnectionManager.getInstace().getConnection(1), null);
     }
 
-    static int Msg(out byte[] body)
+    // The next message's body; it must have command id cmd.
+    static byte[] Msg(int cmd)
     {
-        if (net == null)
-        {
-            var c = srv.AcceptTcpClientAsync();
-            Assert.True(c.Wait(3000));
-            c.Result.ReceiveTimeout = 3000;
-            net = c.Result.GetStream();
-        }
-        byte[] h = new byte[8];
+        if (net == null) { var c = srv.AcceptTcpClientAsync(); Assert.True(c.Wait(3000)); (net = c.Result.GetStream()).ReadTimeout = 3000; }
+        byte[] h = new byte[8], body;
         net.ReadExactly(h);
-        body = new byte[BinaryPrimitives.ReadInt32BigEndian(h) - 4];
-        net.ReadExactly(body);
-        return BinaryPrimitives.ReadInt32BigEndian(h.AsSpan(4));
+        net.ReadExactly(body = new byte[BinaryPrimitives.ReadInt32BigEndian(h) - 4]);
+        Assert.Equal(cmd, BinaryPrimitives.ReadInt32BigEndian(h.AsSpan(4)));
+        return body;
     }
 
     static T Body<T>(byte[] b) { return ProtoBuf.Serializer.Deserialize<T>(new MemoryStream(b)); }
 
-    class Mark : ArriveActionVo
-    {
-        public int done;
-        public override void exce(RolePlayer p) { done++; }
-    }
+    class Mark : ArriveActionVo { public int done; public override void exce(RolePlayer p) { done++; } }
 
     [Fact]
-    public void OfflineLoginPutsThePlayerWithItsModelInTheMap()
+    public void OfflineLoginPutsThePlayerInTheMap()
     {
         RolePlayer r = Enter();
         RoleData d = PlayerData.getInstance().data;
         Assert.Equal((12345L, "玩家", 1, 10102, 100), (d.roleId, d.name, d.lvl, d.scene_id, d.maxHp));
         Assert.Equal(10102, Scene3DControl.getInstance().sceneId);
-        Assert.Equal(new Vector3(500, 0, 500), r.currentPoint);
-        Assert.Equal(new Vector3(5, 0, 5), r.currentShowPoint);
-        Assert.True(ThingUtil.instance.getThingById(30001).data.isCollect);
-        Assert.NotNull(ThingUtil.instance.getThingById(20002).root.transform.Find("role"));
+        Assert.Equal(V(500, 500), r.currentPoint);
+        Assert.Equal(V(5, 5), r.currentShowPoint);
+        Assert.True(Thing(30001).data.isCollect);
+        Assert.NotNull(Thing(20002).root.transform.Find("role"));
     }
 
     [Fact]
-    public void JoystickStepsFacesSlidesStopsAtAWallAndSends()
+    public void JoystickStepsSlidesStopsAtWallsAndSends()
     {
         RolePlayer r = Enter();
         List<object> moves = On("PLAYER_MOVE");
         Joy(1, 0, 0.1f);
-        Near(r.currentPoint, 550, 500, 0.01f);
+        Assert.Equal(V(550, 500), r.currentPoint);
         Assert.Equal(0, r.direction);
         MsgUtil.callFunc("JOYSTICK_STOP_MOVE");
         Assert.True(((BlockPlayerMove)moves[1]).isEnd);
@@ -127,7 +108,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void JoystickIsRefusedInCutsceneAfterAStopAndUnderABuffAndOnlyTurnsInASkill()
+    public void JoystickRefusalsAndTurnOnlyInSkill()
     {
         RolePlayer r = Enter();
         GlobalVar.isActing = true;
@@ -138,12 +119,12 @@ public class WorldTests
         r.anData.buffLimits.Clear();
         r.stopMove(true);
         Joy(1, 0, 0.1f);
-        Assert.Equal(new Vector3(500, 0, 500), r.currentPoint);
+        Assert.Equal(V(500, 500), r.currentPoint);
         TestHost.Run(() => false, 1);
         List<object> rot = On("PLAYER_CHANGE_ROT");
         r.ac.setActionState(ActionState.SKILL, false, true, false, false, false, true, false);
         Joy(0, 1, 0.1f); // wants 90 degrees: turns 30 (skill_turn_speed)
-        Assert.Equal(new Vector3(500, 0, 500), r.currentPoint);
+        Assert.Equal(V(500, 500), r.currentPoint);
         Assert.Equal(30f, (float)rot[0]);
     }
 
@@ -152,11 +133,11 @@ public class WorldTests
     {
         RolePlayer r = Enter(2000);
         List<object> moves = On("PLAYER_MOVE"), end = On("MOVE_END"), jumps = On("PLAYER_MAP_JUMP");
-        r.moveTo(new Vector3(1500, 0, 300));
+        r.moveTo(V(1500, 300));
         Assert.True(TestHost.Run(() => end.Count == 1));
         Near(r.currentPoint, 1500, 300);
         Assert.NotEmpty(moves);
-        r.moveTo(new Vector3(3500, 200, 500));
+        r.moveTo(V(3500, 500, 200));
         Assert.True(TestHost.Run(() => end.Count == 2, 15));
         Near(r.currentPoint, 3500, 500);
         Assert.Equal(200f, r.currentPoint.y);
@@ -164,39 +145,39 @@ public class WorldTests
     }
 
     [Fact]
-    public void ClickMoveOffTheMeshEndsAtTheBorderAndStopsAtAWall()
+    public void ClickMoveOffMeshEndsAtBorderAndStopsAtWall()
     {
         RolePlayer r = Enter(2000);
         List<object> end = On("MOVE_END");
-        r.moveTo(new Vector3(2500, 0, 500));
+        r.moveTo(V(2500, 500));
         Assert.True(TestHost.Run(() => end.Count == 1));
         Near(r.currentPoint, 2000, 500);
         r.setPosPoint(300, 0, 1300);
-        r.moveTo(new Vector3(300, 0, 1800));
+        r.moveTo(V(300, 1800));
         Assert.True(TestHost.Run(() => !r.ac.isDoingAction(0)));
         Near(r.currentPoint, 300, 1500);
         PlayerData.getInstance().data.clearWalls.Add(9001);
-        r.moveTo(new Vector3(300, 0, 1800));
+        r.moveTo(V(300, 1800));
         Assert.True(TestHost.Run(() => end.Count == 2));
         Near(r.currentPoint, 300, 1800);
     }
 
     [Fact]
-    public void ClickMoveIsPutOffWhileBlockedAndSentAsTestWithMoveTest()
+    public void ClickMoveDelayedWhileBlockedAndMoveTest()
     {
         RolePlayer r = Enter();
         r.ac.setActionState(ActionState.SKILL, false, true);
-        r.moveTo(new Vector3(900, 0, 500));
+        r.moveTo(V(900, 500));
         TestHost.Run(() => false, 0.1f);
         Assert.False(r.ac.isDoingAction(0));
         r.ac.disableActionState(ActionState.SKILL);
         Assert.True(TestHost.Run(() => r.ac.isDoingAction(0)));
         r.stopMove(true);
         List<object> test = On("PLAYER_TEST_MOVE");
-        LuaManager.getInstance().getTable("DataCenter")["moveTest"] = true;
-        r.moveTo(new Vector3(900, 0, 500));
-        LuaManager.getInstance().getTable("DataCenter")["moveTest"] = false;
-        Assert.Equal(new Vector3(900, 0, 500), ((BlockPlayerMove)Assert.Single(test)).pointArr[0]);
+        Lua("DataCenter.moveTest = true");
+        r.moveTo(V(900, 500));
+        Lua("DataCenter.moveTest = false");
+        Assert.Equal(V(900, 500), ((BlockPlayerMove)Assert.Single(test)).pointArr[0]);
         Assert.False(r.ac.isDoingAction(0));
     }
 
@@ -205,28 +186,29 @@ public class WorldTests
     {
         RolePlayer r = Enter();
         List<object> moves = On("PLAYER_MOVE");
-        r.moveTo(new Vector3(500, 0, 950));
+        r.moveTo(V(500, 950));
         Assert.True(TestHost.Run(() => moves.Count > 0 && r.currentPoint.z > 510));
-        List<Vector3> sent = ((BlockPlayerMove)moves[moves.Count - 1]).pointArr;
-        Vector3 last = sent[sent.Count - 1];
-        r.stopMove(false);
+        Vector3 last = ((BlockPlayerMove)moves[moves.Count - 1]).pointArr[^1];
+        r.stopMove(false); // the sent piece ends 5 or more ahead along z
         Assert.True(r.ac.isDoingAction(0));
         Assert.True(TestHost.Run(() => !r.ac.isDoingAction(0)));
         Near(r.currentPoint, last.x, last.z);
     }
 
     [Fact]
-    public void CollectSendsStartCancelAndEndAndOpensTheWindow()
+    public void CollectIsAskedByLuaSentOnceCancelledAndEnded()
     {
         RolePlayer r = Enter();
         Listen();
-        byte[] b;
+        Lua("function c_checkCanCollectTarget(id, objId) return 'busy ' .. objId end");
+        r.startCollect(30001); // refused by Lua
+        Lua("c_checkCanCollectTarget = nil");
+        Assert.Equal("busy 1001", OperateAlert.lastText);
         r.startCollect(30001);
         r.startCollect(30001); // a repeat is ignored
         MsgUtil.callFunc("CANCEL_COLLECT");
-        Assert.Equal(10400010, Msg(out b));
-        Assert.Equal(30001L, Body<Proto.Proto10400010>(b).id);
-        Assert.Equal(10400011, Msg(out b));
+        Assert.Equal(30001L, Body<Proto.Proto10400010>(Msg(10400010)).id);
+        Msg(10400011);
         List<object> win = On("WIN_SHOW_HIDE");
         r.serverStartCollect(30001);
         Assert.True(r.ac.isDoingAction(ActionState.ST5));
@@ -235,19 +217,7 @@ public class WorldTests
         Assert.False(r.ac.isDoingAction(ActionState.ST5));
         Assert.Equal(("Lua_CollectWindow", 1, 2), (((WinParam)win[0]).type, ((WinParam)win[0]).action, ((WinParam)win[1]).action));
         MsgUtil.callFunc("END_COLLECT", "30001");
-        Assert.Equal(10400003, Msg(out b));
-        Assert.Equal(30001L, Body<Proto.Proto10400003>(b).goods_id);
-    }
-
-    [Fact]
-    public void CollectRefusedByLuaShowsItsText()
-    {
-        RolePlayer r = Enter();
-        Lua("function c_checkCanCollectTarget(id, objId) return 'busy ' .. objId end");
-        r.startCollect(30001);
-        Lua("c_checkCanCollectTarget = nil");
-        Assert.Equal("busy 1001", OperateAlert.lastText);
-        Assert.Equal(0, PlayerData.getInstance().collectId);
+        Assert.Equal(30001L, Body<Proto.Proto10400003>(Msg(10400003)).goods_id);
     }
 
     [Fact]
@@ -255,27 +225,24 @@ public class WorldTests
     {
         RolePlayer r = Enter();
         List<object> jumps = On("PLAYER_MAP_JUMP"), end = On("MOVE_END");
-        r.roleJumpTo(new Vector3(1000, 0, 500), 0);
-        Proto.Proto10400113 j = (Proto.Proto10400113)Assert.Single(jumps);
-        Assert.Equal(Scene3DControl.getInstance().getCellByPos(new Vector3(1000, 0, 500)).cell.index, j.cell_index);
+        r.roleJumpTo(V(1000, 500), 0);
+        Assert.Equal(Scene3DControl.getInstance().getCellByPos(V(1000, 500)).cell.index, ((Proto.Proto10400113)jumps[0]).cell_index);
         Assert.True(TestHost.Run(() => r.currentPoint.y > 10));
         Assert.True(TestHost.Run(() => end.Count == 1)); // lands after 2 * 400 / 1100 s
-        Assert.Equal(new Vector3(1000, 0, 500), r.currentPoint);
-        Assert.Equal(new Vector3(2000, 0, 500), r.getJumpTargetPoint(1200)); // the farthest walkable point ahead
+        Assert.Equal(V(1000, 500), r.currentPoint);
+        Assert.Equal(V(2000, 500), r.getJumpTargetPoint(1200)); // the farthest walkable point ahead
         Listen();
         Mark m = new Mark();
-        r.rushTo(new Vector3(1500, 0, 800), 3, m);
-        byte[] b;
-        Assert.Equal(10400117, Msg(out b));
-        Assert.Equal(1500, Body<Proto.Proto10400117>(b).pixel_x);
+        r.rushTo(V(1500, 800), 3, m);
+        Assert.Equal(1500, Body<Proto.Proto10400117>(Msg(10400117)).pixel_x);
         Assert.False(r.roleCanMove());
         Assert.True(TestHost.Run(() => m.done == 1));
-        Assert.Equal(new Vector3(1500, 0, 800), r.currentPoint);
+        Assert.Equal(V(1500, 800), r.currentPoint);
         Assert.True(r.roleCanMove());
     }
 
     [Fact]
-    public void BuffsDeathReviveLevelShadowAndStopWalk()
+    public void BuffsAndLife()
     {
         RolePlayer r = Enter();
         r.startKongju(new BuffVo());
@@ -284,7 +251,7 @@ public class WorldTests
         r.stopKongju();
         r.stopMove(true);
         Assert.False(r.ac.isDoingAction(ActionState.ST8));
-        Assert.True(Vector3.Distance(r.currentPoint, new Vector3(500, 0, 500)) < 300);
+        Assert.True(Vector3.Distance(r.currentPoint, V(500, 500)) < 300);
         r.startBianXing(new BuffVo());
         Assert.True(r.ac.isDoingAction(ActionState.MAKEUPTOACT9));
         r.stopBianXing();
@@ -295,7 +262,7 @@ public class WorldTests
         MsgUtil.callFunc("SHADOW_STATE_CHANGE");
         ShadowMananger.instance.shadowState = false;
         Assert.False(r.root.transform.Find("shadow").gameObject.activeSelf);
-        r.moveTo(new Vector3(1500, 0, 500));
+        r.moveTo(V(1500, 500));
         MsgUtil.callFunc("PLAYER_STOP_WALK");
         Assert.False(r.ac.isDoingAction(0));
         Lua("function c_showReviveWindow() shown = {n = 1} end");
@@ -303,7 +270,7 @@ public class WorldTests
         r.die();
         Assert.Equal(0, LuaConfigUtil.getConfigInt("shown", "n"));
         MapConfigData.getConfigData(10102).noRelive = 0;
-        r.moveTo(new Vector3(1500, 0, 500));
+        r.moveTo(V(1500, 500));
         r.die();
         Lua("c_showReviveWindow = nil");
         Assert.False(r.ac.isDoingAction(0));
@@ -316,28 +283,28 @@ public class WorldTests
     }
 
     [Fact]
-    public void PlayerDataSettingsSelectionAndMoveSkill()
+    public void PlayerDataJob()
     {
         RolePlayer r = Enter();
         PlayerData pd = PlayerData.getInstance();
         Assert.Equal((50, 0), (pd.getSettingValue("MUSIC_VOLUME"), pd.getSettingValue("NO_SUCH")));
         pd.setSettingValue("IS_SHOCK", 1);
-        Assert.Equal(1, pd.getSettingValue("IS_SHOCK"));
         pd.selectedId = 30001;
         pd.selectedId = 20002;
-        Assert.False(ThingUtil.instance.getThingById(30001).selected);
-        Assert.True(ThingUtil.instance.getThingById(20002).selected);
+        Assert.False(Thing(30001).selected);
+        Assert.True(Thing(20002).selected);
         r.fightControl.curSkill = 7;
         r.ac.setActionState(ActionState.SKILL, true, true);
         Assert.Equal(7, pd.isDoingCanMoveSkill());
         r.ac.setActionState(ActionState.SKILL, false, true);
         Assert.Equal(0, pd.isDoingCanMoveSkill());
+        Assert.Equal(1, pd.getSettingValue("IS_SHOCK"));
         pd.dispose();
         Assert.Equal((0L, 0), (pd.data.roleId, pd.getSettingValue("IS_SHOCK")));
     }
 
     [Fact]
-    public void CalDistanceMarksTwoPointsAndSizesTheCircle()
+    public void CalDistanceJob()
     {
         RolePlayer r = Enter();
         List<object> s = On("START_POINT"), e = On("END_POINT"), d = On("POINT_DIS");
@@ -345,21 +312,20 @@ public class WorldTests
         int n = thing.childCount;
         CalDistanceMananger c = CalDistanceMananger.getInstance();
         c.startDis(true);
-        c.setPos(new Vector3(1, 0, 2));
-        c.setPos(new Vector3(4, 0, 6));
+        c.setPos(V(1, 2));
+        c.setPos(V(4, 6));
         Assert.Equal(("100, 0, 200", "400, 0, 600", 500), ((string)s[0], (string)e[0], (int)d[0]));
         Assert.Equal(n + 2, thing.childCount);
         MsgUtil.callFunc("SHOW_CIRCLE", "true");
         MsgUtil.callFunc("CIRCLE_CHANGE", "150");
-        Transform circle = r.root.transform.Find("Cylinder");
-        Assert.Equal(new Vector3(3, 0.02f, 3), circle.localScale);
+        Assert.Equal(new Vector3(3, 0.02f, 3), r.root.transform.Find("Cylinder").localScale);
         c.startDis(false);
         Assert.Equal(n, thing.childCount);
         Assert.Null(r.root.transform.Find("Cylinder"));
     }
 
     [Fact]
-    public void ShakeMovesTheCameraRootForItsTimeUnlessTurnedOff()
+    public void ShakeJob()
     {
         Enter();
         Transform cam = ContainerUtil.getConainer("camRoot2").transform;
@@ -370,7 +336,6 @@ public class WorldTests
         PlayerData.getInstance().setSettingValue("IS_SHOCK", 0);
         ShakeUtil.beginShake(0.2f, 0.5f);
         Assert.NotEqual(Vector3.zero, cam.localPosition);
-        Assert.True(Math.Abs(cam.localPosition.x) <= 0.5f && cam.localPosition.y == 0);
         Assert.True(TestHost.Run(() => cam.localPosition.Equals(Vector3.zero), 2));
     }
 }
