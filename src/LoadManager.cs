@@ -9,7 +9,6 @@ using UnityEngine;
 public class LoadManager
 {
     public const int TYPE_U3D = 2;
-    public const int TYPE_LUA = 4;
     public const int TYPE_JSON = 5;
     public const int TYPE_SHADER = 6;
     public const int TYPE_CONFIG = 13;

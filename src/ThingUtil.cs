@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The things of the current scene by id. On userInfoComplete it enters the role's map: loads it, puts
-/// the local player at the map's spawn and the map's monsters in it.
+/// the local player at the map's spawn and the map's monsters and other players in it.
 /// </summary>
 public class ThingUtil
 {
@@ -119,6 +119,14 @@ public class ThingUtil
                 md.pz = LuaConfigUtil.getConfigInt(map, "monsters", i, "z");
                 md.dir = LuaConfigUtil.getConfigInt(map, "monsters", i, "dir");
                 addNpc(md);
+            }
+            for (int i = 1; i <= LuaConfigUtil.getConfigLen(map, "players"); i++)
+            {
+                UsData ud = new UsData();
+                ud.roleId = LuaConfigUtil.getConfigInt(map, "players", i, "id");
+                ud.kind = AnKind.USER;
+                ud.lvl = LuaConfigUtil.getConfigInt(map, "players", i, "lvl");
+                addUser(ud, new Vector3(LuaConfigUtil.getConfigInt(map, "players", i, "x"), LuaConfigUtil.getConfigInt(map, "players", i, "y"), LuaConfigUtil.getConfigInt(map, "players", i, "z")));
             }
         });
     }

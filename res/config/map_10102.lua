@@ -6,6 +6,7 @@
 --            take off at x,y,z within r, pass the mid points in order, land at tx,ty,tz
 -- spawn    = {x=, y=, z=}            where the local player appears
 -- monsters = { {id=, objId=, x=, y=, z=, dir=, collect=0|1}, ... }   dir in degrees (0 = +x, 90 = +z)
+-- players  = { {id=, lvl=, x=, y=, z=}, ... }   other players
 -- Area 1: an L (x 0..2000 by z 0..1000, and x 0..1000 by z 1000..2000), height 0.
 -- Area 2: a square x 3000..4000 by z 0..1000, height 200; jump 1 goes there over the gap, jump 2 comes back.
 map_10102 = {
@@ -29,5 +30,8 @@ map_10102 = {
 		{id = 20001, objId = 1002, x = 1500, y = 0, z = 800, dir = 180, collect = 0},
 		{id = 20003, objId = 1003, x = 500, y = 0, z = 1700, dir = 270, collect = 0},
 		{id = 20002, objId = 1004, x = 3500, y = 200, z = 500, dir = 180, collect = 0},
+	},
+	players = {
+		{id = 50001, lvl = 40, x = 1800, y = 0, z = 200},
 	},
 }

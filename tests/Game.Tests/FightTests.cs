@@ -41,7 +41,10 @@ public class FightTests
 
     static UserPlayer User(float x, float z, int lvl)
     {
-        return ThingUtil.instance.addUser(new UsData { roleId = 50001, kind = AnKind.USER, lvl = lvl }, new Vector3(x, 0, z));
+        UserPlayer u = (UserPlayer)ThingUtil.instance.getThingById(50001); // the map's other player
+        ((UsData)u.data).lvl = lvl;
+        Put(50001, x, z);
+        return u;
     }
 
     // Casts id on target (selected) once the last action is over; the cast, or null.
