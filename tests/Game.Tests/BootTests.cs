@@ -151,4 +151,51 @@ public class CodeUpdateAndToolsTests
         Assert.Equal(0f, go.transform.rotation.eulerAngles.y, 2);
         Object.Destroy(go);
     }
+
+    [Fact]
+    public void LoadManagerCountsOwnersCancelsAndTimesOut()
+    {
+        TestHost.Boot();
+        LoadManager lm = LoadManager.getInstance();
+        string url = "/images/loading/res/xj_lianyi.unity3d";
+        LoadRequest got = null, cancelled = null, late = null;
+        lm.LoadSceneUnity3d(url, (lr, p) => got = lr);
+        lm.LoadSceneUnity3d(url, (lr, p) => cancelled = lr);
+        lm.removeLoad(url, (lr, p) => cancelled = lr); // another delegate: nothing removed
+        Assert.True(TestHost.Run(() => got != null && cancelled != null));
+        U3dLoadParam a = (U3dLoadParam)lm.getResource(got, "a"), b = (U3dLoadParam)lm.getResource(got, "b");
+        lm.returnResource(a, "a");
+        Assert.NotNull(a.bundle);
+        DownCompleteDelegate cb = (lr, p) => late = lr;
+        lm.LoadSceneUnity3d(url, cb); // cached: answered on a later frame, unless removed first
+        lm.removeLoad(url, cb);
+        EngineLoop.RunFrame(); EngineLoop.RunFrame();
+        Assert.Null(late);
+        lm.returnResource(b, "b");
+        Assert.True(a.bundle == null);
+
+        var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        silent.Start();
+        LoadRequest timedOut = null;
+        lm.LoadSceneUnity3d("http://127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port + "/x.unity3d", null, null, lr => timedOut = lr, null, 0, 0.3f);
+        Assert.True(TestHost.Run(() => timedOut != null));
+        silent.Stop();
+        Assert.True(timedOut.isTimeOut);
+    }
+
+    [Fact]
+    public void FrameTimerRepeatsCountsAndRemovesFromInsideATick()
+    {
+        FrameTimerManager ftm = FrameTimerManager.getInstance();
+        int twice = 0, self = 0;
+        TimeFrameItem.OnTick0 a = dt => twice++;
+        TimeFrameItem.OnTick0 b = null;
+        b = dt => { self++; ftm.removeCallback(b); };
+        ftm.add("twice", 0, a, 2);
+        ftm.add("self", 0, b);
+        for (int i = 0; i < 4; i++) ftm.onEnterFrame();
+        Assert.Equal((2, 1), (twice, self));
+        Assert.Equal(-1, ftm.hasFunction(a));
+        Assert.Equal(-1, ftm.hasFunction(b));
+    }
 }
