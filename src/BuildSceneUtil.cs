@@ -10,7 +10,7 @@ public class BuildSceneUtil
         GameObject uiRoot = ContainerUtil.addContainer("UI Root", null);
         ContainerUtil.addContainer("uiContainer", uiRoot);
         ContainerUtil.addContainer("Thing", null);
-        GameObject camRoot = ContainerUtil.addContainer("camRoot2", null);
+        GameObject camRoot = ContainerUtil.addContainer("camRoot2", ContainerUtil.addContainer("camRoot", null));
         GameObject cam = ContainerUtil.addContainer("Main Camera", camRoot);
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>();

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-/// <summary>Moves the camera root camRoot2 with the local player while it walks.</summary>
+/// <summary>Moves the camera root camRoot (camRoot2 sits at its local zero) with the local player while it walks.</summary>
 public class CamFollowBackManager
 {
 	private static CamFollowBackManager _instance;
@@ -20,7 +20,7 @@ public class CamFollowBackManager
 	public void onCheckStartCamMove()
 	{
 		ThingPlayer p = ThingUtil.instance.getThingById(GlobalVar.roleId);
-		GameObject cam = GameObject.Find("camRoot2");
+		GameObject cam = GameObject.Find("camRoot");
 		if (_moving && p != null && cam != null)
 		{
 			cam.transform.position = p.currentShowPoint;

@@ -559,11 +559,11 @@ public class FightControl
 		//自动操作，如果不扣索引，则攻击列表为空
 		if (skillData.data.object_from_server == 0) {
 			if (skillData.data.aoeType == Aoe.COVERD) {
-				data.targets = getAttacksByRange (startPoint, skillData.data.radius+_player.data.volume, skillData.data.object_num, isAuto, _attackTypes); 
+				data.targets = getAttacksByRange (new Vector2(startPoint.x, startPoint.z), skillData.data.radius+_player.data.volume, skillData.data.object_num, isAuto, _attackTypes); 
 				
 			} else if (skillData.data.aoeType == Aoe.TARGET) {
 				if (target != null) {
-					data.targets = getAttacksByRange (target.currentPoint, skillData.data.radius + _player.data.volume, skillData.data.object_num, isAuto, _attackTypes);
+					data.targets = getAttacksByRange (new Vector2(target.currentPoint.x, target.currentPoint.z), skillData.data.radius + _player.data.volume, skillData.data.object_num, isAuto, _attackTypes);
 				} else {
 					data.targets = new List<long>();
 					//瞬移技能可能没有目标
@@ -577,7 +577,7 @@ public class FightControl
 				}
 				// Fan is a fixed 45-degree half-angle (90 degrees total) around the facing just
 				// set by faceTarget.
-				data.targets = getAttacksByFan (startPoint, _player.direction, skillData.data.radius+_player.data.volume, 45, skillData.data.object_num, isAuto, _attackTypes);
+				data.targets = getAttacksByFan (new Vector2(startPoint.x, startPoint.z), _player.direction, skillData.data.radius+_player.data.volume, 45, skillData.data.object_num, isAuto, _attackTypes);
 			}else if (skillData.data.aoeType == Aoe.LINEATTACK) {   //直线型怪物攻击
 				if(target != null)
 				{
@@ -759,7 +759,7 @@ public class FightControl
 			
 			// Distance is truncated to int before comparing, so up to 1 unit of extra reach is
 			// granted.
-			int curDis = (int)Vector2.Distance (player.currentPoint, target);
+			int curDis = (int)Vector2.Distance (new Vector2(player.currentPoint.x, player.currentPoint.z), target);
 			if (curDis <= dis + player.data.volume) {
 				threads.Add (player.data.roleId);
 				if (threads.Count >= maxNum) {
@@ -803,7 +803,7 @@ public class FightControl
 			}
 			
 			int dx = (int)(player.currentPoint.x - curPoint.x);
-			int dy = (int)(player.currentPoint.y - curPoint.y);
+			int dy = (int)(player.currentPoint.z - curPoint.y);
 			
 			//不在方形内..
 			int tmpDis2 = dis + player.data.volume;
@@ -879,7 +879,7 @@ public class FightControl
 				continue;
 			}
 			
-			o2c.Set (thing.currentPoint.x - player.currentPoint.x, thing.currentPoint.y - player.currentPoint.y);
+			o2c.Set (thing.currentPoint.x - player.currentPoint.x, thing.currentPoint.z - player.currentPoint.z);
 			float o2p = o2c.x * line.x + o2c.y * line.y;
 			if(o2p > width) {
 				continue;

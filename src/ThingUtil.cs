@@ -108,6 +108,7 @@ public class ThingUtil
         Scene3DControl.getInstance().loadMap(sceneId, delegate
         {
             GlobalVar.isMapLoading = false;
+            PlayerData.getInstance().changeSceneTime = Time.realtimeSinceStartup;
             addRole(new Vector3(LuaConfigUtil.getConfigInt(map, "spawn", "x"), LuaConfigUtil.getConfigInt(map, "spawn", "y"), LuaConfigUtil.getConfigInt(map, "spawn", "z")));
             for (int i = 1; i <= LuaConfigUtil.getConfigLen(map, "monsters"); i++)
             {

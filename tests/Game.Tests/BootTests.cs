@@ -82,7 +82,9 @@ public class CodeUpdateAndToolsTests
             .GetField("containers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
         var saved = new System.Collections.Generic.Dictionary<string, GameObject>(containers);
         Application.platform = RuntimePlatform.Android;
-        var go = new GameObject("update");
+        var main = GameObject.Find("Main");
+        main.SetActive(false); // the SDK answers the one "Main"
+        var go = new GameObject("Main");
         go.AddComponent<CodeUpdate>();
         var progress = new System.Collections.Generic.List<int>();
         MsgUtil.MsgCallBack cb = p => { if (((WinParam)p).data is LoadingScreenData d && d.total == 100) progress.Add(d.current); };
@@ -90,8 +92,9 @@ public class CodeUpdateAndToolsTests
         bool entered = TestHost.Run(() => go.GetComponent<GameEnter>() != null, 30);
         MsgUtil.removeEventListener("WIN_SHOW_HIDE", cb);
         Object.Destroy(go);
+        main.SetActive(true);
         Application.platform = RuntimePlatform.LinuxPlayer;
-        Object.Destroy(containers["UI Root"]); Object.Destroy(containers["Thing"]); Object.Destroy(containers["camRoot2"]);
+        Object.Destroy(containers["UI Root"]); Object.Destroy(containers["Thing"]); Object.Destroy(containers["camRoot"]);
         foreach (var kv in saved) containers[kv.Key] = kv.Value;
         Assert.True(entered);
         string dir = UrlManager.ResourcesRootPath();

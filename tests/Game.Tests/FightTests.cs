@@ -226,7 +226,7 @@ public class FightTests
         Put(20001, 1300, 500);
         Put(20002, 1450, 500);
         Put(30001, 1250, 500); // collectable: never a target
-        ThingUtil.instance.removeThing(20003);
+        Put(20003, 1200, 900); // in reach on x alone, 400 away on the ground
         User(1100, 500, 40);
         List<long> round = Cast(1004, 0).targets; // 300 round the caster, 2 at most
         Assert.Equal(2, round.Count);

@@ -91,6 +91,7 @@ public class WorldTests
     {
         RolePlayer r = Enter();
         List<object> moves = On("PLAYER_MOVE");
+        TestHost.Run(() => false, 1); // no stick move within 1 s of entering the map
         Joy(1, 0, 0.1f);
         Assert.Equal(V(550, 500), r.currentPoint);
         Assert.Equal(0, r.direction);
@@ -111,6 +112,8 @@ public class WorldTests
     public void JoystickRefusalsAndTurnOnlyInSkill()
     {
         RolePlayer r = Enter();
+        Joy(1, 0, 0.1f); // within 1 s of entering the map
+        TestHost.Run(() => false, 1);
         GlobalVar.isActing = true;
         Joy(1, 0, 0.1f);
         GlobalVar.isActing = false;
@@ -327,9 +330,13 @@ public class WorldTests
     [Fact]
     public void ShakeJob()
     {
-        Enter();
+        RolePlayer r = Enter(2000);
+        List<object> end = On("MOVE_END");
+        r.moveTo(V(1500, 300));
+        Assert.True(TestHost.Run(() => end.Count == 1));
         Transform cam = ContainerUtil.getConainer("camRoot2").transform;
-        cam.localPosition = Vector3.zero;
+        Vector3 followed = cam.position;
+        Assert.NotEqual(Vector3.zero, followed);
         PlayerData.getInstance().setSettingValue("IS_SHOCK", 1);
         ShakeUtil.beginShake(0.2f, 0.5f);
         Assert.Equal(Vector3.zero, cam.localPosition);
@@ -337,5 +344,6 @@ public class WorldTests
         ShakeUtil.beginShake(0.2f, 0.5f);
         Assert.NotEqual(Vector3.zero, cam.localPosition);
         Assert.True(TestHost.Run(() => cam.localPosition.Equals(Vector3.zero), 2));
+        Assert.Equal(followed, cam.position); // back with the player
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's GameObject (engine not available here).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -71,6 +72,16 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in GetComponentsInChildren<MonoBehaviour>(true)) EngineLoop.Added(mb);
             return this;
+        }
+
+        // Calls the named method, at once, on each behaviour of this object that has it.
+        public void SendMessage(string methodName, object value)
+        {
+            foreach (Component c in components.ToArray())
+            {
+                MethodInfo m = c is MonoBehaviour ? c.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : null;
+                if (m != null) m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value });
+            }
         }
 
         public static GameObject Find(string name)

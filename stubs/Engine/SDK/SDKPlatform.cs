@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Stand-in for the platform SDK's native side (not available here): Init answers with the channel from
-/// sdkConfig.txt ("channel=..", "channelId=.."), as the native side does through CodeUpdate.ReceiveChannelID.
+/// sdkConfig.txt ("channel=..", "channelId=.."), as the native side does: a message "ReceiveChannelID" to "Main".
 /// </summary>
 public class SDKPlatform
 {
@@ -18,10 +18,10 @@ public class SDKPlatform
             if (s[0] == "channel") channel = s[1];
             if (s[0] == "channelId") id = s[1];
         }
-        CodeUpdate cu = Object.FindObjectOfType<CodeUpdate>();
-        if (cu != null && id != "")
+        GameObject main = GameObject.Find("Main");
+        if (main != null && id != "")
         {
-            cu.ReceiveChannelID(channel + " " + id);
+            main.SendMessage("ReceiveChannelID", channel + " " + id);
         }
     }
 }
