@@ -11,6 +11,7 @@ public class AtlasImage : SimpleComponent
     public AtlasImage(GameObject parent, string atlas, string spriteName) : base(parent)
     {
         buildShowItem();
+        if (spriteName != null) mainContent.name = spriteName;
         UISprite s = mainContent.AddComponent<UISprite>();
         s.atlasName = atlas;
         s.spriteName = spriteName;

@@ -4,6 +4,7 @@ language = {
     [105013] = "Loading game code...",
     [105014] = "Downloading game code...",
     [105030] = "Loading configs...",
+    [105031] = "Start game",
     [105032] = "Loading the create-role scene...",
     [107492] = "You may not attack players inside a safe area.",
     [107493] = "The target stands in a safe area.",

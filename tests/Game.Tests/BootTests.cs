@@ -20,6 +20,8 @@ public class BootTests
         var last = (LoadingScreenData)loading.Last(w => w.data != null).data;
         Assert.Equal(last.total, last.current);
         Assert.Equal(2, loading.Last().action);
+        Assert.DoesNotContain(loading, w => w.data is LoadingScreenData d && d.tip == ""); // texts before the language config
+        Assert.True(TestHost.startWindowShown);
         Assert.Contains("denglubgm", TestHost.soundsAtStart);
         Assert.Equal("Loading configs...", LanUtil.getValue(105030));
     }

@@ -16,7 +16,7 @@ public class EngineCollection { }
 public static class TestHost
 {
     public static string Root;
-    public static bool startWindowAsked;
+    public static bool startWindowAsked, startWindowShown;
     public static List<WinParam> wins = new List<WinParam>();
     public static List<string> soundsAtStart;
     /// <summary>What the servers stand-in printed (when this run started it).</summary>
@@ -36,6 +36,7 @@ public static class TestHost
         MsgUtil.addEventListener("WIN_SHOW_HIDE", p => { wins.Add((WinParam)p); startWindowAsked |= ((WinParam)p).type == "StartWindow"; });
         new GameObject("Main").AddComponent<CodeUpdate>();
         Assert.True(Run(() => startWindowAsked, 20));
+        startWindowShown = GameObject.Find("UI Root/StartWindow") != null;
         soundsAtStart = new List<string>(AudioManager.playing);
     }
 

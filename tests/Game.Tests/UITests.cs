@@ -77,6 +77,20 @@ public class UITests
         Assert.False(w.activeSelf);
     }
 
+    [Fact]
+    public void StartWindowOpensTheNoticeAndEntersTheGame()
+    {
+        TestHost.Boot();
+        Show("StartWindow", 1);
+        GameObject w = Win("StartWindow");
+        Press(Sprite(w, "noticeBtn"));
+        Assert.True(Win("AnnouncementWindow").activeSelf);
+        PlayerData.getInstance().dispose();
+        Press(Sprite(w, "startBtn"));
+        Assert.False(w.activeSelf);
+        Assert.True(TestHost.Run(() => ThingUtil.instance.getThingById(GlobalVar.roleId) is RolePlayer r && r.currentPoint.Equals(new Vector3(500, 0, 500))));
+    }
+
     [Theory]
     [InlineData("{\"content\":\"News\"}", "[192e41]News[-]")]
     [InlineData("{\"content\":null}", null)]

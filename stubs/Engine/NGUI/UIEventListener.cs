@@ -1,4 +1,4 @@
-// Stands in for NGUI's UIEventListener: holds the input callbacks of a GameObject (no input fires them here).
+// Stands in for NGUI's UIEventListener: holds the input callbacks of a GameObject (the host's "click" line fires them).
 using UnityEngine;
 
 public class UIEventListener : MonoBehaviour

@@ -84,8 +84,19 @@ namespace UnityEngine
             }
         }
 
+        // A name with '/' is a path: an object of the first name, then its children by Transform.Find.
         public static GameObject Find(string name)
         {
+            string[] path = name.TrimStart('/').Split('/', 2);
+            if (path.Length == 2)
+            {
+                foreach (GameObject go in all)
+                {
+                    Transform t = go.name == path[0] ? go.transform.Find(path[1]) : null;
+                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                }
+                return null;
+            }
             foreach (GameObject go in all) if (go.name == name && go.activeInHierarchy) return go;
             return null;
         }
