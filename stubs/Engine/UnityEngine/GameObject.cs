@@ -80,7 +80,7 @@ namespace UnityEngine
             foreach (Component c in components.ToArray())
             {
                 MethodInfo m = c is MonoBehaviour ? c.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : null;
-                if (m != null) m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value });
+                if (m != null) m.Invoke(c, new[] { value });
             }
         }
 
