@@ -290,6 +290,14 @@ public class ActingManager {
 
     public void dispose()
     {
+        if (loadedDic != null)
+        {
+            foreach (KeyValuePair<string, LoadParam> pair in loadedDic)
+            {
+                LoadManager.getInstance().returnResource(pair.Value, "acting");
+            }
+            loadedDic.Clear();
+        }
         FrameTimerManager.getInstance().removeCallback(new TimeFrameItem.OnTick0(onDoingAct));
         GlobalVar.isActing = false;
         _curAct = 0;

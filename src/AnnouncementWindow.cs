@@ -56,7 +56,7 @@ public class AnnouncementWindow : Window
 
         // Drag container is 880 wide and 350 high. The label inside is 870 by 350, so it fits with
         // a little horizontal margin.
-        dragContainer = new DragContainer(content, new Vector4(3, 8, 880, 350), DragContainer.Horizontal);
+        dragContainer = new DragContainer(content, new Vector4(3, 8, 880, 350), DragContainer.Vertical);
 
 
         txtFilblContent = UICreate.createLabel(dragContainer.container, "", 0, 0, 100, 30, 20);
@@ -100,9 +100,8 @@ public class AnnouncementWindow : Window
     {
         JsonLoadParam jlp = LoadManager.getInstance().getResource(lr, "annou") as JsonLoadParam;
         Dictionary<string, object> dic = jlp.jsonObj;
-        // Reading dic["content"] assumes the key exists, since a Dictionary indexer throws on a
-        // missing key.
-        if (dic != null && dic["content"] != null)
+        // A reply without the content key shows the fallback text as well.
+        if (dic != null && dic.ContainsKey("content") && dic["content"] != null)
         {
             // The NGUI colour tags [192e41] ... [-] colour only the fetched notice text.
             txtFilblContent.text = "[192e41]" + dic["content"].ToString() + "[-]";

@@ -97,8 +97,8 @@ public class CreateRoleModel
     string url;
     private void OnLoadCreateRoleError(LoadRequest request)
     {
-        // Clears the flag so a later loadModel call can try again. The callback is kept and does
-        // not run.
+        // Clears the flag and closes the loading screen so a later loadModel call can try again.
+        // The callback is kept and does not run.
         isLoadingModel = false;
         string allError = "OnLoadCreateRoleError error ";
 
@@ -112,6 +112,7 @@ public class CreateRoleModel
         }
 
         Debug.LogError(allError);
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2));
     }
     U3dLoadParam curParam;
     /// <summary>

@@ -99,6 +99,8 @@ public class CreateRoleSceneController
         }
 
         Debug.LogError(allError);
+        // The loading screen closes; a later LoadScene tries again.
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2));
     }
     /// <summary>
     /// The scene bundle must be loaded before LoadSceneAsync can find the scene by name. The
@@ -153,6 +155,8 @@ public class CreateRoleSceneController
         }
 
         Debug.LogError(allError);
+        // The loading screen closes; a later LoadScene tries again.
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2));
     }
 
     private void loadEffectComplete(LoadRequest lr, System.Object paramObj)
@@ -192,6 +196,8 @@ public class CreateRoleSceneController
         }
 
         Debug.LogError(allError);
+        // The loading screen closes; a later LoadScene tries again.
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2));
     }
     private void loadShuidiEffectComplete(LoadRequest lr, System.Object paramObj)
     {

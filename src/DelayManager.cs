@@ -57,18 +57,18 @@ public class DelayManager
         {
             lastTime = Time.realtimeSinceStartup;
             vc = objList[0];
-            // The callback is invoked before removal. If it adds or removes calls of the same
-            // type, RemoveAt(0) may drop a different entry.
-            vc();
+            // Removed before the call, so a callback that throws or changes the queue cannot
+            // make it run again or drop another entry.
             objList.RemoveAt(0);
+            vc();
         }
 
         if (Time.realtimeSinceStartup - lastTime2 > INTERVAL2 && effectList.Count > 0)
         {
             lastTime2 = Time.realtimeSinceStartup;
             vc = effectList[0];
-            vc();
             effectList.RemoveAt(0);
+            vc();
         }
         
     }

@@ -8,6 +8,7 @@ using UnityEngine;
 public class DragContainer
 {
     public const int Horizontal = 1;
+    public const int Vertical = 2;
 
     public GameObject container;
     private Vector4 rect;

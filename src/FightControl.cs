@@ -585,9 +585,8 @@ public class FightControl
 				}
 				//width height
 				data.targets = getAttacksByLine(_player,100,500, skillData.data.object_num, isAuto, _attackTypes);
-            }else {
-				// target.data is dereferenced here, so single-target skills expect a non-null
-				// target.
+            }else if (target != null) {
+				// A single-target skill cast without a target hits nobody.
 				data.targets.Add(target.data.roleId);
 			}
 		}
@@ -881,7 +880,7 @@ public class FightControl
 			
 			o2c.Set (thing.currentPoint.x - player.currentPoint.x, thing.currentPoint.z - player.currentPoint.z);
 			float o2p = o2c.x * line.x + o2c.y * line.y;
-			if(o2p > width) {
+			if(o2p < 0 || o2p > width) {
 				continue;
 			}
 			

@@ -13,14 +13,20 @@ public class LuaEffect : BaseEffect {
 		luaTable = lt;
 
 		// Passes the table itself as the first argument, matching Lua's method-call convention.
-		luaTable.GetLuaFunction("setEid").Call (luaTable, eId);
+		LuaFunction f = luaTable.GetLuaFunction("setEid");
+		f.Call (luaTable, eId);
+		f.Dispose ();
 	}
 	
 	protected override void initEffectPos (ThingPlayer self, ThingPlayer targetPlayer, VecData pos, VecData rot = null, VecData scale = null) {
 		base.initEffectPos (self, targetPlayer, pos, rot, scale);
 		
-		luaTable.GetLuaFunction ("setAvatar").Call (luaTable, avatar);
-		luaTable.GetLuaFunction ("initEffectPos").Call (luaTable, self, targetPlayer, pos, rot, scale);
+		LuaFunction f = luaTable.GetLuaFunction ("setAvatar");
+		f.Call (luaTable, avatar);
+		f.Dispose ();
+		f = luaTable.GetLuaFunction ("initEffectPos");
+		f.Call (luaTable, self, targetPlayer, pos, rot, scale);
+		f.Dispose ();
 	}
 	
 	public override void onEnterFrame() {
@@ -36,6 +42,10 @@ public class LuaEffect : BaseEffect {
 	
 	public override void disposeObject () {
 		base.disposeObject ();
+		if (enterFun != null) {
+			enterFun.Dispose ();
+			enterFun = null;
+		}
 		if (luaTable != null) {
 			luaTable.Dispose ();
 			luaTable = null;

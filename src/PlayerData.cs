@@ -171,8 +171,8 @@ public class PlayerData
     public int isDoingCanMoveSkill()
     {
         RolePlayer roleSelf = ThingUtil.instance.getThingById(GlobalVar.roleId) as RolePlayer;
-        // Throws if the role object is not a RolePlayer or has not been created.
-        if (roleSelf.ac.isDoingAction(2) && roleSelf.ac.getCanDoAction(1))
+        // 0 while the role object is not created, as during a scene change.
+        if (roleSelf != null && roleSelf.ac.isDoingAction(2) && roleSelf.ac.getCanDoAction(1))
         {
             return roleSelf.fightControl.curSkill;
         }

@@ -411,6 +411,7 @@ public class RolePlayer : UserPlayer {
                 // direct control more closely.
                 if (nowTime - _lastSendPathTime >= JOY_SEND_PATH_LEN)
                 {
+                    _lastSendPathTime = nowTime;
                     BlockPlayerMove bm = getJoyPath(deltaX, deltaZ);
                     // getJoyPath returns an empty list when the first predicted step is off the
                     // mesh; the current position is sent instead so the server never gets an empty
@@ -441,7 +442,7 @@ public class RolePlayer : UserPlayer {
     }
 
     //绕圆点上某一点旋转
-    public void rotateAroundOrigin(float angle, Vector3 p)
+    public void rotateAroundOrigin(float angle, ref Vector3 p)
     {
         float x1 = (float)Math.Cos(angle) * p.x - (float)Math.Sin(angle) * p.z;
         float z1 = (float)Math.Sin(angle) * p.x + (float)Math.Cos(angle) * p.z;
@@ -774,9 +775,8 @@ public class RolePlayer : UserPlayer {
             while(true)
             {
                 Vector3 tempPos = new Vector3(kongJuStartPos.x + UnityEngine.Random.Range(-200, 200), kongJuStartPos.y, kongJuStartPos.z + UnityEngine.Random.Range(-200, 200));
-                // curCpd is dereferenced without a check, so this assumes the role is standing on
-                // a cell.
-                randCpd = Scene3DControl.getInstance().getCellByPos(tempPos, 100, curCpd.cell.areaId);
+                // In the role's own area; in any area (-1) while the role stands on no cell.
+                randCpd = Scene3DControl.getInstance().getCellByPos(tempPos, 100, curCpd != null ? curCpd.cell.areaId : -1);
                 count++;
                 if (randCpd != null || count > 100)
                 {
@@ -1226,11 +1226,11 @@ public class RolePlayer : UserPlayer {
             if (lc != null)
             {
                 string ret = lc.Invoke<string, string,string>(targetId.ToString(), mdata.objId.ToString());
-                // A non-empty string from Lua is a reason to refuse, shown to the player; the
-                // function object is then not disposed on that path.
+                // A non-empty string from Lua is a reason to refuse, shown to the player.
                 if (ret != null && ret.Length > 0)
                 {
                     OperateAlert.show(ret);
+                    lc.Dispose();
                     return;
                 }
                 lc.Dispose();

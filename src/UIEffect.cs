@@ -242,6 +242,7 @@ public class UIEffect:UIComponent
     
     public void setAutoDisposeTime(float lifeTime){
         _leftTime = lifeTime ;
+        FrameTimerManager.getInstance().add("UIEffect_SetRenderQueue",0.05f,ResetQueue,-1,null,10);
     }
     
     /// <summary>
@@ -356,6 +357,10 @@ public class UIEffect:UIComponent
     
     private void clearRes()
     {
+        // A drag in progress ends with the model it turns, and the next model's lifetime starts
+        // when it loads.
+        onMouseUp(null);
+        startTime = -1;
         if (res != null)
         {
             
@@ -402,8 +407,7 @@ public class UIEffect:UIComponent
         res = LoadManager.getInstance().getResource(lr,"UIEffect") as U3dLoadParam;
         effectObj = res.getGameObject(_modelName);
         effectObj.transform.parent = mainContent.transform;
-        // An all-zero quaternion, passed on as it is.
-        effectObj.transform.localRotation = new Quaternion(0, 0, 0, 0);
+        effectObj.transform.localRotation = Quaternion.identity;
         effectObj.transform.localScale = Vector3.one;
         effectObj.transform.localPosition = Vector3.zero;
         EffectUitl.transLayer(effectObj,showLayer);
@@ -435,7 +439,16 @@ public class UIEffect:UIComponent
     /// 0 and always run. A queue of 0 means the widget has no draw call yet.
     /// </summary>
     private void ResetQueue(float deltaTime = 0){
-        if(effectObj == null || !isResetQueue) return ;
+        if(effectObj == null) return ;
+        // The lifetime is measured from when the load finished, and checked on each call before
+        // the queue work, which may have no widget or draw call to follow.
+        if((_leftTime != -1 && startTime != -1)){
+            if(Time.realtimeSinceStartup - startTime > _leftTime){
+                dispose();
+                return ;
+            }
+        }
+        if(!isResetQueue) return ;
         if(deltaTime > 0 && Time.realtimeSinceStartup - lastSetTime < 0.5f){
             return ;
         }
@@ -478,15 +491,6 @@ public class UIEffect:UIComponent
         }
         if(resizePariticl)
             EffectUitl.setParticleScaleMode(effectObj,true);
-        // The lifetime is measured from when the load finished, and checked only when the queue is
-        // refreshed, so the effect can live up to about 0.5 s longer.
-        if((_leftTime != -1 && startTime != -1)){
-            if(Time.realtimeSinceStartup - startTime > _leftTime){
-                dispose();
-            }
-        }
-        
-        
     }
     
     

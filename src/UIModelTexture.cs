@@ -27,7 +27,7 @@ public class UIModelTexture
 
 	/// <summary>
 	/// Calling it again builds a new render texture and camera and replaces the image and root; the
-	/// old render texture is never released.
+	/// old render texture is destroyed.
 	/// </summary>
 	public void init (GameObject parent, Vector2 imgPos, Vector2 imgSize, int imgDepth, Vector3 modelAngle, Vector2 modelOffset, float modelScale=360f)
 	{
@@ -36,6 +36,10 @@ public class UIModelTexture
 		_modelAngle = modelAngle;
         _modelScale = modelScale;
         _imgDepth = imgDepth;
+        if (_renderTexture != null)
+        {
+            GameObject.Destroy(_renderTexture);
+        }
         _renderTexture = new RenderTexture((int)imgSize.x, (int)imgSize.y, 16);
         createCamera(_renderTexture);
 

@@ -123,6 +123,11 @@ public class CodeUpdateAndToolsTests
         Assert.True(TestHost.Run(() => objTimes.Count == 2 && effTimes.Count == 2));
         Assert.True(objTimes[1] - objTimes[0] >= 0.08f);
         Assert.InRange(effTimes[1] - effTimes[0], 0.02f, 0.075f);
+        VoidCallback self = null, boom = () => throw new System.Exception("boom");
+        self = () => dm.removeDelayCall(1, self);
+        dm.addDelayCall(1, self); dm.addDelayCall(1, a); // a call that takes itself off
+        dm.addDelayCall(2, boom); dm.addDelayCall(2, c); // a call that throws
+        Assert.True(TestHost.Run(() => objTimes.Count == 3 && effTimes.Count == 3));
     }
 
     [Fact]

@@ -80,6 +80,19 @@ public class CreateRoleTests
     }
 
     [Fact]
+    public void LoadScene_SceneLoadError_ClosesTheLoadingScreen_ThenTriesAgain()
+    {
+        string res = Application.streamingAssetsPath;
+        Application.streamingAssetsPath = Directory.CreateTempSubdirectory().FullName;
+        TestHost.wins.Clear();
+        Scene.LoadScene();
+        Wait(0.5f);
+        Application.streamingAssetsPath = res;
+        Assert.Equal(2, TestHost.wins.FindLast(w => w.type == "LoadingScreenWindow").action);
+        Assert.Equal(1, LoadScene());
+    }
+
+    [Fact]
     public void LoadScene_Repeat_LoadsShuidiWhenFirstAsked_ThenOnlyToggles()
     {
         LoadScene();

@@ -185,6 +185,11 @@ public class FightTests
         a = Cast(1005, 0);
         Assert.Equal((0L, new Vector3(1200, 0, 500)), (a.target, a.targetPoint));
         Assert.Empty(a.targets);
+        SkillConfig single = PlayerData.getInstance().skillData.getSkillData(1006).data;
+        single.noTarget = 1;
+        a = Cast(1006, 0); // a single-target skill with nobody to hit
+        single.noTarget = 0;
+        Assert.Empty(a.targets);
     }
 
     [Fact]
@@ -232,6 +237,8 @@ public class FightTests
         Assert.Equal(2, round.Count);
         Assert.DoesNotContain(30001, round);
         Assert.Equal(new long[] { 20001, 20002 }, Sorted(Cast(1008, 20001).targets)); // 45 degrees each side of the facing
+        User(1250, 650, 40);
+        Put(20003, 1150, 500); // behind the caster
         Assert.Equal(new long[] { 20001, 50001 }, Sorted(Cast(1009, 20001).targets)); // up to 100 ahead, 250 aside
     }
 

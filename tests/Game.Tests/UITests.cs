@@ -70,6 +70,11 @@ public class UITests
         Show("AnnouncementWindow", 1, "Hi");
         GameObject w = Win("AnnouncementWindow");
         Assert.Contains("Hi", Labels(w));
+        w.GetComponentsInChildren<UILabel>(true).First(l => l.text == "Hi").height = 1000; // a long notice, as NGUI sizes it
+        Show("AnnouncementWindow", 1, "Hi");
+        GameObject drag = w.GetComponentsInChildren<Transform>(true).First(t => t.name == "DragContainer").gameObject;
+        UIEventListener.Get(drag).onDrag(drag, new Vector2(0, 100));
+        Assert.Equal(100, drag.transform.Find("container").localPosition.y); // scrolls down the text
         Press(Sprite(w, "announcementSureBtn"));
         Assert.False(w.activeSelf);
         Show("AnnouncementWindow", 1, "Hi");
@@ -94,6 +99,7 @@ public class UITests
     [Theory]
     [InlineData("{\"content\":\"News\"}", "[192e41]News[-]")]
     [InlineData("{\"content\":null}", null)]
+    [InlineData("{}", null)]
     public void NoticeFetchedFromCenterServer(string reply, string shown)
     {
         TestHost.Boot();
@@ -157,14 +163,16 @@ public class UITests
         Assert.Empty(empty);
     }
 
-    static UIEffect LoadedEffect(GameObject parent)
+    static UIEffect LoadedEffect(GameObject parent, float life = -1)
     {
         UIEffect e = UICreate.createUIEffect(parent);
         int act = -1;
         e.callBack = x => act = x.mainContent.GetComponentsInChildren<Animator>()[0].GetInteger("action");
         e.setAction(3);
+        e.setAutoDisposeTime(life);
         e.setUrl("/uimodel/uimodel", "uimodel");
         Assert.True(TestHost.Run(() => act == 3));
+        Assert.Equal(Quaternion.identity, e.mainContent.transform.GetChild(0).localRotation);
         return e;
     }
 
@@ -214,7 +222,27 @@ public class UITests
         Input.mousePosition = new Vector3(0, 0, 0);
         TestHost.Run(() => false, 0.1f);
         Assert.True(Near(model.localEulerAngles.y, 30));
+        Press(bg); // a drag going on when the model changes ends with it
+        bool loaded = false;
+        e.callBack = x => loaded = true;
+        e.setUrl("/uimodel/uimodel", "uimodel");
+        Assert.True(TestHost.Run(() => loaded));
+        Input.mousePosition = new Vector3(-50, 0, 0);
+        TestHost.Run(() => false, 0.1f);
+        Assert.True(Near(e.mainContent.transform.GetChild(0).localEulerAngles.y, 0));
         e.dispose();
+    }
+
+    [Fact]
+    public void UIEffectLifetimeNeedsNoQueueAndStartsAgainWhenReused()
+    {
+        TestHost.Boot();
+        UIEffect e = LoadedEffect(new GameObject("ui"), 0.1f);
+        Assert.True(TestHost.Run(() => !e.mainContent.activeSelf));
+        TestHost.Run(() => false, 0.3f);
+        UIEffect again = LoadedEffect(new GameObject("ui2"), 0.2f); // a pooled view
+        Assert.True(again.mainContent.activeSelf);
+        Assert.True(TestHost.Run(() => !again.mainContent.activeSelf));
     }
 
     [Fact]

@@ -95,6 +95,8 @@ public class WorldTests
         Joy(1, 0, 0.1f);
         Assert.Equal(V(550, 500), r.currentPoint);
         Assert.Equal(0, r.direction);
+        Joy(1, 0, 0.01f);
+        Assert.Single(moves); // within the joystick send interval
         MsgUtil.callFunc("JOYSTICK_STOP_MOVE");
         Assert.True(((BlockPlayerMove)moves[1]).isEnd);
         Joy(1, 0, 0.01f);
@@ -302,6 +304,8 @@ public class WorldTests
         r.ac.setActionState(ActionState.SKILL, false, true);
         Assert.Equal(0, pd.isDoingCanMoveSkill());
         Assert.Equal(1, pd.getSettingValue("IS_SHOCK"));
+        ThingUtil.instance.removeThing(GlobalVar.roleId);
+        Assert.Equal(0, pd.isDoingCanMoveSkill()); // no role object, as in a scene change
         pd.dispose();
         Assert.Equal((0L, 0), (pd.data.roleId, pd.getSettingValue("IS_SHOCK")));
     }
