@@ -14,6 +14,7 @@ public class CreateRoleTests
     static void Wait(float s) => TestHost.Run(() => false, s);
     static bool Unlocks() => TestHost.Run(() => { Model.rotationModel(20); return Model.modellocalEulerAngles > 1; }, 5);
     static GameObject[] Roots => SceneManager.GetSceneByName("chuangjue").GetRootGameObjects();
+    static bool LoadingClosed() => TestHost.Run(() => TestHost.wins.FindLast(w => w.type == "LoadingScreenWindow").action == 2);
 
     static int LoadScene(bool shuidi = false)
     {
@@ -86,9 +87,9 @@ public class CreateRoleTests
         Application.streamingAssetsPath = Directory.CreateTempSubdirectory().FullName;
         TestHost.wins.Clear();
         Scene.LoadScene();
-        Wait(0.5f);
+        bool closed = LoadingClosed();
         Application.streamingAssetsPath = res;
-        Assert.Equal(2, TestHost.wins.FindLast(w => w.type == "LoadingScreenWindow").action);
+        Assert.True(closed);
         Assert.Equal(1, LoadScene());
     }
 
@@ -163,9 +164,11 @@ public class CreateRoleTests
         string res = Application.streamingAssetsPath;
         Application.streamingAssetsPath = Directory.CreateTempSubdirectory().FullName;
         bool called = false;
+        TestHost.wins.Clear();
         Model.loadModel(1, () => called = true);
-        Wait(0.5f);
+        bool closed = LoadingClosed(); // the error closes the loading screen
         Application.streamingAssetsPath = res;
+        Assert.True(closed);
         Assert.False(called);
         LoadModel(1);
         Assert.True(Shown("zs_Action"));
