@@ -155,7 +155,7 @@ public class CreateRoleSceneController
         }
 
         Debug.LogError(allError);
-        // The loading screen closes; a later LoadScene tries again.
+        // The loading screen closes.
         MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2));
     }
 
@@ -196,7 +196,7 @@ public class CreateRoleSceneController
         }
 
         Debug.LogError(allError);
-        // The loading screen closes; a later LoadScene tries again.
+        // The loading screen closes.
         MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2));
     }
     private void loadShuidiEffectComplete(LoadRequest lr, System.Object paramObj)
