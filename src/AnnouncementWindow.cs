@@ -11,7 +11,7 @@ using com.game.manager;
 /// </summary>
 public class AnnouncementWindow : Window
 {
-    private TextField txtFilblContent;
+    private TextField txtContent;
     private AtlasImage sureBtn;
     private DragContainer dragContainer;
     public AnnouncementWindow()
@@ -59,19 +59,19 @@ public class AnnouncementWindow : Window
         dragContainer = new DragContainer(content, new Vector4(3, 8, 880, 350), DragContainer.Vertical);
 
 
-        txtFilblContent = UICreate.createLabel(dragContainer.container, "", 0, 0, 100, 30, 20);
-        txtFilblContent.SetDimensions(870, 350);
+        txtContent = UICreate.createLabel(dragContainer.container, "", 0, 0, 100, 30, 20);
+        txtContent.SetDimensions(870, 350);
         // ResizeHeight lets long notices grow downward. dragContainer.resetSize must then be
         // called after every text change so the scroll area matches the new height.
-        txtFilblContent.overflowMethod = UILabel.Overflow.ResizeHeight;
-        txtFilblContent.pivot = UIWidget.Pivot.TopLeft;
+        txtContent.overflowMethod = UILabel.Overflow.ResizeHeight;
+        txtContent.pivot = UIWidget.Pivot.TopLeft;
         // With a TopLeft pivot, (-430, 175) puts the label's corner at the container's top-left
         // edge. These are half of the 860 width and half of the 350 height.
-        txtFilblContent.setLocation(-430, 175, 0);
-        txtFilblContent.fontSize = 24;
-        txtFilblContent.spacingY = 5;
+        txtContent.setLocation(-430, 175, 0);
+        txtContent.fontSize = 24;
+        txtContent.spacingY = 5;
         // Placeholder text, shown until doShowData supplies content.
-        txtFilblContent.text = LanUtil.getValue(123605);
+        txtContent.text = LanUtil.getValue(123605);
 
 
     }
@@ -83,8 +83,8 @@ public class AnnouncementWindow : Window
 
         if (val != null)
         {
-            string filbContent = val.ToString();
-            txtFilblContent.text = filbContent;
+            string contentText = val.ToString();
+            txtContent.text = contentText;
             dragContainer.resetSize();
         }
         else
@@ -104,11 +104,11 @@ public class AnnouncementWindow : Window
         if (dic != null && dic.ContainsKey("content") && dic["content"] != null)
         {
             // The NGUI colour tags [192e41] ... [-] colour only the fetched notice text.
-            txtFilblContent.text = "[192e41]" + dic["content"].ToString() + "[-]";
+            txtContent.text = "[192e41]" + dic["content"].ToString() + "[-]";
         }
         else
         {
-            txtFilblContent.text = LanUtil.getValue(123605);
+            txtContent.text = LanUtil.getValue(123605);
         }
         // Runs on both branches because the label height changes either way.
         dragContainer.resetSize();
