@@ -148,7 +148,7 @@ public class AnimalPlayer : ThingPlayer
     public virtual void jumpTo(Vector3 jumpPoint, float jumpSpeed = 600, float jumpAcc = 700, int action = -1, bool stillJump = false, bool fromJumpPoint = false, bool toLand = true, int jumpEndAct = 0)
     {
         endWalk();
-        ac.setActionState(ActionState.ST1, false, false, false, false, false, false, false);
+        ac.setActionState(ActionState.JUMP, false, false, false, false, false, false, false);
         if (action >= 0) forceUpdate(action, false);
         startFly(1, jumpPoint, 2 * jumpSpeed / jumpAcc, jumpSpeed, jumpAcc, toLand, jumpEndAct);
     }
@@ -170,7 +170,7 @@ public class AnimalPlayer : ThingPlayer
     public void Rush(Vector3 target, int act, bool b, bool showEffect)
     {
         endWalk();
-        ac.setActionState(ActionState.BOATACK, false, false, false, false, false, false, false);
+        ac.setActionState(ActionState.RUSH, false, false, false, false, false, false, false);
         faceTarget(target, false);
         forceUpdate(act, false);
         Vector3 d = target - _currentPoint;
@@ -225,18 +225,18 @@ public class AnimalPlayer : ThingPlayer
     {
         flying = 0;
         jumpTarget = null;
-        ac.disableActionState(ActionState.ST1);
-        ac.disableActionState(ActionState.BOATACK);
+        ac.disableActionState(ActionState.JUMP);
+        ac.disableActionState(ActionState.RUSH);
     }
 
     protected virtual void OnCompleteRushing()
     {
-        ac.disableActionState(ActionState.BOATACK);
+        ac.disableActionState(ActionState.RUSH);
     }
 
     public virtual void OnCompleteJumping()
     {
-        ac.disableActionState(ActionState.ST1);
+        ac.disableActionState(ActionState.JUMP);
     }
 
     protected virtual void PlayDeadEffect(bool showRelive = true)

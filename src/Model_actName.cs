@@ -4,6 +4,6 @@ public class Model_actName
     public const int STAND = 0;
     public const int RUN = 1;
     public const int DEAD = 4;
-    public const int ST7 = 7;       // collecting
+    public const int COLLECT = 7;
     public const int ROLLATK2 = 12; // rush
 }

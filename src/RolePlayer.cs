@@ -767,7 +767,7 @@ public class RolePlayer : UserPlayer {
         //看一下是否是makeUpToAct8中断状态
         if (curAction == 0 && ac.isDoingAction(8))
         {
-            ac.disableActionState(ActionState.ST8);
+            ac.disableActionState(ActionState.KONGJU);
             //取得当前角色的地图格子
             CrossPlaneData curCpd = Scene3DControl.getInstance().getCellByPos(currentPoint);
             CrossPlaneData randCpd = null;
@@ -788,7 +788,7 @@ public class RolePlayer : UserPlayer {
                 moveTo(randCpd.pos);
             }
             // Sets act8 again so the random wandering repeats each time the role comes to a stop.
-            ac.setActionState(ActionState.ST8, false, false, false, false, true, false, true, -1f);
+            ac.setActionState(ActionState.KONGJU, false, false, false, false, true, false, true, -1f);
         }
         //移动中按时间间隔发送路径
         if (ac.isDoingAction(0))
@@ -1249,8 +1249,8 @@ public class RolePlayer : UserPlayer {
     public void serverStartCollect(long targetId)
     {
 
-        ac.setActionState(ActionState.ST5, true, true);
-        forceUpdate(Model_actName.ST7, false);
+        ac.setActionState(ActionState.COLLECT, true, true);
+        forceUpdate(Model_actName.COLLECT, false);
         MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("Lua_CollectWindow", BaseWinShowVo.SHOW, targetId));
     }
 
@@ -1283,7 +1283,7 @@ public class RolePlayer : UserPlayer {
     protected override void OnCompleteRushing()
     {
         base.OnCompleteRushing();
-        ac.disableActionState(ActionState.BOATACK);
+        ac.disableActionState(ActionState.RUSH);
         ac.disableActionState(ActionState.JUMPATTACK);
         arriveTarget();
     }
@@ -1292,7 +1292,7 @@ public class RolePlayer : UserPlayer {
     public override void OnCompleteJumping()
     {
         base.OnCompleteJumping();
-        ac.disableActionState(ActionState.ST1);
+        ac.disableActionState(ActionState.JUMP);
         ac.disableActionState(ActionState.JUMPATTACK);
         fightControl.clearJumpCount();
         arriveTarget();
@@ -1335,13 +1335,13 @@ public class RolePlayer : UserPlayer {
         // The stored start is the centre for the random wandering in animalMove; stopKongju resets
         // it to (-1,-1,-1).
         kongJuStartPos.Set(ct.x, ct.y, ct.z);
-        ac.setActionState(ActionState.ST8, false, false, false, false, true, false, true, -1f);
+        ac.setActionState(ActionState.KONGJU, false, false, false, false, true, false, true, -1f);
     }
 
     public override void stopKongju()
     {
         base.stopKongju();
-        ac.disableActionState(ActionState.ST8);
+        ac.disableActionState(ActionState.KONGJU);
         stopMove(false);
         kongJuStartPos.Set(-1, -1, -1);
     }

@@ -28,7 +28,7 @@ public class UserPlayer : AnimalPlayer
 
     public void cancelCollectState()
     {
-        ac.disableActionState(ActionState.ST5);
-        if (curAction == Model_actName.ST7) forceUpdate(Model_actName.STAND, false);
+        ac.disableActionState(ActionState.COLLECT);
+        if (curAction == Model_actName.COLLECT) forceUpdate(Model_actName.STAND, false);
     }
 }

@@ -99,7 +99,7 @@ public class FightTests
         Put(20001, 1400, 500);
         Assert.True(TestHost.Run(() => !f.isFighting));
         f.useSkill(1002, 20001, false); // rushes to 170 short of the target
-        Assert.True(r.ac.isDoingAction(ActionState.BOATACK));
+        Assert.True(r.ac.isDoingAction(ActionState.RUSH));
         Assert.True(TestHost.Run(() => atk.Count == 2));
         Assert.Equal(new Vector3(1230, 0, 500), r.currentPoint);
         Assert.Equal(1002, ((AttackVO)atk[1]).skillData.skillID);
@@ -112,7 +112,7 @@ public class FightTests
         r.setPosPoint(1200, 0, 900);
         Put(20001, 600, 1500); // the rush point 720,1380 is in range, but the line cuts the corner
         Assert.Null(Cast(1002, 20001));
-        Assert.False(r.ac.isDoingAction(ActionState.BOATACK));
+        Assert.False(r.ac.isDoingAction(ActionState.RUSH));
         Assert.True(r.ac.isDoingAction(0));
     }
 
@@ -127,9 +127,9 @@ public class FightTests
         r.anData.buffLimits.Add(BuffDoType.SKILL);
         Assert.Null(Cast(1001, 20001));
         r.anData.buffLimits.Clear();
-        r.ac.setActionState(ActionState.BOATACK, false, false);
+        r.ac.setActionState(ActionState.RUSH, false, false);
         Assert.Null(Cast(1001, 20001));
-        r.ac.disableActionState(ActionState.BOATACK);
+        r.ac.disableActionState(ActionState.RUSH);
         Assert.NotNull(Cast(1002, 20001));
         Assert.Null(Cast(1002, 20001)); // 3 s cooldown
     }

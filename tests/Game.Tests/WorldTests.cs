@@ -216,10 +216,10 @@ public class WorldTests
         Msg(10400011);
         List<object> win = On("WIN_SHOW_HIDE");
         r.serverStartCollect(30001);
-        Assert.True(r.ac.isDoingAction(ActionState.ST5));
+        Assert.True(r.ac.isDoingAction(ActionState.COLLECT));
         r.cancelCollect();
         Assert.Equal(0, PlayerData.getInstance().collectId);
-        Assert.False(r.ac.isDoingAction(ActionState.ST5));
+        Assert.False(r.ac.isDoingAction(ActionState.COLLECT));
         Assert.Equal(("Lua_CollectWindow", 1, 2), (((WinParam)win[0]).type, ((WinParam)win[0]).action, ((WinParam)win[1]).action));
         MsgUtil.callFunc("END_COLLECT", "30001");
         Assert.Equal(30001L, Body<Proto.Proto10400003>(Msg(10400003)).goods_id);
@@ -252,10 +252,10 @@ public class WorldTests
         RolePlayer r = Enter();
         r.startKongju(new BuffVo());
         Assert.True(TestHost.Run(() => r.currentPoint.x != 500));
-        Assert.True(r.ac.isDoingAction(ActionState.ST8));
+        Assert.True(r.ac.isDoingAction(ActionState.KONGJU));
         r.stopKongju();
         r.stopMove(true);
-        Assert.False(r.ac.isDoingAction(ActionState.ST8));
+        Assert.False(r.ac.isDoingAction(ActionState.KONGJU));
         Assert.True(Vector3.Distance(r.currentPoint, V(500, 500)) < 300);
         r.startBianXing(new BuffVo());
         Assert.True(r.ac.isDoingAction(ActionState.MAKEUPTOACT9));
