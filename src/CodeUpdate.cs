@@ -14,7 +14,7 @@ public class CodeUpdate : MonoBehaviour
 
     const string RES_PATH = "/res_path.txt";
 
-    const string PROTOUF_NET = "protobuf-net.unity3d";
+    const string PROTOBUF_NET = "protobuf-net.unity3d";
     const string PROTOBUF_SERIA = "ProtobufSerializer.unity3d";
     const string MESSAGE_PROTOBUF = "message_protobuf.unity3d";
     const string WORK = "work.unity3d";
@@ -34,7 +34,7 @@ public class CodeUpdate : MonoBehaviour
     int loadInlayVersionMaxCount = 10;
     float loadFileTime = 0f;
     int loadLocalDllMaxcount = 5;
-    int LocalServer = 10;
+    int loadServerVersionMaxCount = 10;
     int loadLacalMaxCount = 5;
     int loadDllMaxCount = 5;
     int loadServerFileIndex = 0;
@@ -217,7 +217,7 @@ public class CodeUpdate : MonoBehaviour
 
     void gotoNextScene()
     {
-        StartCoroutine(loadLocalDll(PROTOUF_NET));
+        StartCoroutine(loadLocalDll(PROTOBUF_NET));
     }
 
     IEnumerator loadLocalDll(string fileName)
@@ -225,7 +225,7 @@ public class CodeUpdate : MonoBehaviour
         if (dllLocalVersion > dllLocalInlayVersion)
         {
             dll_local_url = UrlManager.ResourcesRootPath() + "/";
-            if (File.Exists(dll_local_url + PROTOUF_NET)
+            if (File.Exists(dll_local_url + PROTOBUF_NET)
                 && File.Exists(dll_local_url + PROTOBUF_SERIA)
                 && File.Exists(dll_local_url + MESSAGE_PROTOBUF)
                 && File.Exists(dll_local_url + WORK))
@@ -251,7 +251,7 @@ public class CodeUpdate : MonoBehaviour
         if (localDllWww.isDone && localDllWww.error == null)
         {
             TextAsset dllByte = localDllWww.assetBundle.LoadAsset(fileName.Replace(".unity3d", ""), typeof(TextAsset)) as TextAsset;
-            if (fileName == PROTOUF_NET)
+            if (fileName == PROTOBUF_NET)
             {
                 SceneData.protoBuff1 = System.Reflection.Assembly.Load(dllByte.bytes);
                 loadLocalDllMaxcount = 5;
@@ -320,7 +320,7 @@ public class CodeUpdate : MonoBehaviour
         dll_local_url = UrlManager.ResourcesRootPath() + "/";
         loadLocalDllMaxcount = 5;
         loadInlayVersionMaxCount = 10;
-        LocalServer = 10;
+        loadServerVersionMaxCount = 10;
         loadDllMaxCount = 5;
         loadLacalMaxCount = 5;
         Invoke("delayLoad", 1);
@@ -355,8 +355,8 @@ public class CodeUpdate : MonoBehaviour
         else
         {
             loadServerVersionWww = null;
-            LocalServer--;
-            if (LocalServer <= 0)
+            loadServerVersionMaxCount--;
+            if (loadServerVersionMaxCount <= 0)
             {
                 loadLocalDllVersion();
             }
@@ -375,7 +375,7 @@ public class CodeUpdate : MonoBehaviour
             if (dllLocalInlayVersion < dllServerVersion)
             {
                 loadDllBegin = true;
-                StartCoroutine(loadServerDllToLocalScript(PROTOUF_NET));
+                StartCoroutine(loadServerDllToLocalScript(PROTOBUF_NET));
             }
             else
             {
@@ -441,7 +441,7 @@ public class CodeUpdate : MonoBehaviour
         if (dllLocalVersion < dllServerVersion)
         {
             loadDllBegin = true;
-            StartCoroutine(loadServerDllToLocalScript(PROTOUF_NET));
+            StartCoroutine(loadServerDllToLocalScript(PROTOBUF_NET));
         }
         else 
         {
@@ -468,7 +468,7 @@ public class CodeUpdate : MonoBehaviour
 			File.WriteAllBytes(dll_local_url + fileName, dllwww.bytes);
             dllwww.Dispose();
             dllwww = null;
-            if (fileName == PROTOUF_NET)
+            if (fileName == PROTOBUF_NET)
             {
                 loadDllMaxCount = 5;
                 StopCoroutine("loadServerDllToLocalScript");
@@ -569,8 +569,8 @@ public class CodeUpdate : MonoBehaviour
         {
             if (Time.realtimeSinceStartup - loadFileTime > SERVER_VERSION_TIMEOUT)
             {
-                LocalServer--;
-                if (LocalServer <= 0)
+                loadServerVersionMaxCount--;
+                if (loadServerVersionMaxCount <= 0)
                 {
                     loadLocalDllVersion();
                 }
