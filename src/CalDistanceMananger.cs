@@ -59,8 +59,8 @@ public class CalDistanceMananger
     private void onShowCircle(object o)
     {
         // The event value is a bool in string form; anything else makes bool.Parse throw.
-        bool tt = bool.Parse(o.ToString());
-        if (tt)
+        bool show = bool.Parse(o.ToString());
+        if (show)
         {
             if (circleObj == null)
             {

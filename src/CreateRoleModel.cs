@@ -129,9 +129,9 @@ public class CreateRoleModel
         }
         if (Time.realtimeSinceStartup - lastSetTime < 0.5) return;
         lastSetTime = Time.realtimeSinceStartup;
-        int typeTry = actionList.Count;
+        int typeCount = actionList.Count;
         // curType is 1-based and may be 0 or out of range before a type is chosen.
-        if (curType > 0 && curType <= typeTry)
+        if (curType > 0 && curType <= typeCount)
         {
             Renderer[] renders = actionList[curType - 1].GetComponentsInChildren<Renderer>();
             if (renders != null)

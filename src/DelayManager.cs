@@ -76,11 +76,11 @@ public class DelayManager
 
     public void addDelayCall(int type, VoidCallback vc)
     {
-        List<VoidCallback> objList = getCallList(type);
+        List<VoidCallback> callList = getCallList(type);
         // Adding the same delegate twice queues it only once.
         if (hasDelayCall(type, vc) == -1)
         {
-            objList.Add(vc);
+            callList.Add(vc);
         }
         start();
     }
@@ -88,17 +88,17 @@ public class DelayManager
     public void removeDelayCall(int type, VoidCallback vc)
     {
         int pos = hasDelayCall(type, vc);
-        List<VoidCallback> objList = getCallList(type);
+        List<VoidCallback> callList = getCallList(type);
         if (pos != -1)
         {
-            objList.RemoveAt(pos);
+            callList.RemoveAt(pos);
         }
     }
 
     public int hasDelayCall(int type, VoidCallback vc)
     {
-        List<VoidCallback> objList = getCallList(type);
-        return objList.IndexOf(vc);
+        List<VoidCallback> callList = getCallList(type);
+        return callList.IndexOf(vc);
     }
 
     private List<VoidCallback> getCallList(int type)

@@ -737,7 +737,7 @@ public class FightControl
 	/// AOE,圆形
 	/// </summary>
 	public List<long> getAttacksByRange (Vector2 target, float dis, int maxNum, bool isAuto, List<int> incl) {
-		List<long> threads = new List<long> ();
+		List<long> targets = new List<long> ();
 		
 		List<long> ids = ThingUtil.instance.getThingIds ();
 		int len = ids.Count;
@@ -760,20 +760,20 @@ public class FightControl
 			// granted.
 			int curDis = (int)Vector2.Distance (new Vector2(player.currentPoint.x, player.currentPoint.z), target);
 			if (curDis <= dis + player.data.volume) {
-				threads.Add (player.data.roleId);
-				if (threads.Count >= maxNum) {
+				targets.Add (player.data.roleId);
+				if (targets.Count >= maxNum) {
 					break;
 				}
 			}
 		}
-		return threads;
+		return targets;
 	}
 	
 	/// <summary>
 	/// AOE, 扇形..
 	/// </summary>
 	public List<long> getAttacksByFan (Vector2 curPoint, float dir, int dis, float angle, int maxNum, bool isAuto, List<int> incl) {
-		List<long> threads = new List<long> ();
+		List<long> targets = new List<long> ();
 		
 		List<long> ids = ThingUtil.instance.getThingIds ();
 		int len = ids.Count;
@@ -782,8 +782,8 @@ public class FightControl
 
 		// Direction scaled by 1000 into ints; the dot product is divided back by 1000 before
 		// normalising.
-		int xyx = (int)((float)Math.Cos (d)*1000);
-		int xyy = (int)((float)Math.Sin (d)*1000);
+		int dirX = (int)((float)Math.Cos (d)*1000);
+		int dirY = (int)((float)Math.Sin (d)*1000);
 		float danjiao = (float)Math.Cos (angle * Math.PI / 180);
 		for (int i = 0; i < len; i++) {
 			AnimalPlayer player = ThingUtil.instance.getThingById (ids [i]) as AnimalPlayer;
@@ -819,18 +819,18 @@ public class FightControl
 			float dis3 = (float)Math.Sqrt (dis2);
 			if (dis2 >= 8) {
 				//在范围内..
-				if ((dx * xyx + dy * xyy) / 1000 / dis3 < danjiao) {
+				if ((dx * dirX + dy * dirY) / 1000 / dis3 < danjiao) {
 					continue;
 				}
 			}
 			
-			threads.Add (player.data.roleId);
-			if (threads.Count >= maxNum) {
+			targets.Add (player.data.roleId);
+			if (targets.Count >= maxNum) {
 				break;
 			}
 		}
 		
-		return threads;
+		return targets;
 	}
 
 
@@ -846,7 +846,7 @@ public class FightControl
     /// <param name="incl">Incl.</param>
     public List<long> getAttacksByLine(ThingPlayer player, int width, int height, int maxNum, bool isAuto, List<int> incl)
 	{
-		List<long> threads = new List<long> ();
+		List<long> targets = new List<long> ();
 		
 		List<long> ids = ThingUtil.instance.getThingIds ();
 		int len = ids.Count;
@@ -887,15 +887,15 @@ public class FightControl
 			// Perpendicular distance via Pythagoras on the offset and its projection.
 			float ct = (float)Math.Sqrt (o2c.x * o2c.x + o2c.y * o2c.y - o2p * o2p);
 			if (ct <= c ) {
-				threads.Add (thing.data.roleId);
-				if (threads.Count >= maxNum) {
+				targets.Add (thing.data.roleId);
+				if (targets.Count >= maxNum) {
 					break;
 				}
 			}
 			
 		}
 		
-		return threads;
+		return targets;
 	}
 	
 }

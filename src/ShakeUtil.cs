@@ -10,7 +10,7 @@ public class ShakeUtil  {
     private static GameObject camera;
     private static Vector3 camPos = Vector3.zero;
     private static float gap = 5.0f;
-    private static float shake = 2.0f;
+    private static float shakeTime = 2.0f;
     private static float shakeStartTime = 2.0f;
     private static bool shakeSwitch = false;
 
@@ -32,7 +32,7 @@ public class ShakeUtil  {
             }
         }
         gap = gapPos;
-        shake = time;
+        shakeTime = time;
         shakeStartTime = Time.realtimeSinceStartup;
 
         // A call during a running shake only updates its size and length and restarts its clock;
@@ -50,10 +50,10 @@ public class ShakeUtil  {
     {
 
         float x = Random.Range(-gap, gap);
-        float y = Random.Range(-gap, gap);
+        float z = Random.Range(-gap, gap);
         // Offsets only x and z within ±gap; y stays at 0.
-        camera.transform.localPosition = new Vector3(x, 0, y);
-        if ((Time.realtimeSinceStartup - shakeStartTime) >= shake)
+        camera.transform.localPosition = new Vector3(x, 0, z);
+        if ((Time.realtimeSinceStartup - shakeStartTime) >= shakeTime)
         {
             endShake();
         }
