@@ -122,7 +122,6 @@ public class CreateRoleModel
     /// </summary>
     private void createRoleResetQueue(float deltaTime = 0)
     {
-        int frame = Time.frameCount;
         if (avatar == null) 
         {
             return;

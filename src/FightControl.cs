@@ -179,7 +179,6 @@ public class FightControl
 			// currentShowPoint is multiplied by 100 to reach the same units as currentPoint-based
 			// distances and targetPoint.
 			Vector3 curPointShow = _player.currentShowPoint * 100;
-			Vector3 curPoint = _player.currentPoint;
 			actSkill(vo, curPointShow, aoeType == Aoe.SELF ? _player : null, isAuto); 
 			
 		} else {
@@ -199,7 +198,6 @@ public class FightControl
 				if(vo.data.noTarget == 1)
 				{
 					Vector3 curPointShow = _player.currentShowPoint * 100;
-					Vector3 curPoint = _player.currentPoint;
 					actSkill(vo, curPointShow, null, isAuto);
 				}
 				else
@@ -331,7 +329,7 @@ public class FightControl
 
 		float distance = 0;
 		if (target != null) {
-			distance = (float)MathUtil.getDistanceByTwoPoint (_player.currentPoint.x, _player.currentPoint.z, target.currentPoint.x, target.currentPoint.z);
+			distance = MathUtil.getDistanceByTwoPoint (_player.currentPoint.x, _player.currentPoint.z, target.currentPoint.x, target.currentPoint.z);
 
 		}
 		
@@ -359,7 +357,6 @@ public class FightControl
 			if (distance == 0 || distance <= validDistance) {
 				this.genActStep(vo);
 				Vector3 curPointShow = _player.currentShowPoint * 100;
-				Vector3 curPoint = _player.currentPoint;
 
 				actSkill (vo, curPointShow, target, isAuto);		
 
@@ -400,7 +397,7 @@ public class FightControl
 					targetP = cpData.pos;
 					targetCellIndex = cpData.cell.index;
 					
-					curRange = (float)MathUtil.getDistanceByTwoPoint (_player.currentPoint.x, _player.currentPoint.z, 
+					curRange = MathUtil.getDistanceByTwoPoint (_player.currentPoint.x, _player.currentPoint.z, 
 						targetP.x, targetP.z);
 					//判断相机阻挡
 					isLine = Scene3DControl.getInstance().CanWalkThePath(_player.currentPoint,targetP);

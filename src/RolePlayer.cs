@@ -297,7 +297,7 @@ public class RolePlayer : UserPlayer {
             ac.disableActionState(0);
             walkingPath.Clear();
             _lastSendPoints.Clear();
-            float len = (float)(anData.actSpeed * deltaTime);
+            float len = anData.actSpeed * deltaTime;
             // Scales the stick vector so the step is actSpeed*deltaTime long; e.g. speed 600,
             // deltaTime 0.02 gives a 12-unit step whatever the stick magnitude. A zero stick
             // vector would divide by zero here.
@@ -458,14 +458,12 @@ public class RolePlayer : UserPlayer {
         List<Vector3> list = result.pointArr = new List<Vector3>();
         float time = 0;
         Vector3 cur = new Vector3(currentPoint.x, currentPoint.y, currentPoint.z);
-        int curTime = 0;
         // Predicts where the stick will carry the role over JOY_SEND_PATH_LEN in 0.05 s steps,
         // with one step per SEND_PATH_JOY_INTERVAL; e.g. a length of 0.075 gives two steps.
         while (time < JOY_SEND_PATH_LEN)
         {
-            curTime++;
             time += SEND_PATH_JOY_INTERVAL;
-            float len = (float)(anData.actSpeed * 0.05f);
+            float len = anData.actSpeed * 0.05f;
             float k = len / Mathf.Sqrt(tx * tx + tz * tz);
             Vector3 next = new Vector3(cur.x + k * tx, cur.y, cur.z + k * tz);
             CrossPlaneData cellNext = Scene3DControl.getInstance().getCellByPos(next);
@@ -802,7 +800,7 @@ public class RolePlayer : UserPlayer {
             {
                 _lastSendPathTime = nowTime;
 
-                float moveLen = (float)(anData.actSpeed * SEND_PATH_LEN);
+                float moveLen = anData.actSpeed * SEND_PATH_LEN;
 
                 //设置路线路径信息
                 BlockPlayerMove bm = getPathByLen(moveLen);
@@ -814,7 +812,6 @@ public class RolePlayer : UserPlayer {
                     _lastSendPoints.Add(bm.pointArr[i]);
                 }
 
-                Vector3 znp = _currentPoint;
                 MsgUtil.callFunc("PLAYER_MOVE", bm);
             }
             //这里判断当前是否需要开启摄像机跟随
@@ -1037,7 +1034,7 @@ public class RolePlayer : UserPlayer {
             p.pixel_x = (int) jumpPoint.x;
             p.pixel_y = (int) jumpPoint.y;
             p.pixel_z = (int) jumpPoint.z;
-            CrossPlaneData cell = Scene3DControl.getInstance().getRoundCellByPos((float)p.pixel_x,(float)p.pixel_y,(float)p.pixel_z);
+            CrossPlaneData cell = Scene3DControl.getInstance().getRoundCellByPos(p.pixel_x, p.pixel_y, p.pixel_z);
             if (cell != null)
             {
                 p.cell_index = cell.cell.index;
