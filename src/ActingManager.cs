@@ -89,7 +89,7 @@ public class ActingManager {
             data.actType = LuaConfigUtil.getConfigInt(actName, "timeList", i, "actType");
             // Each step type reads only its own fields; the rest keep their defaults. Type 6 (end)
             // and 7 (dispose) need only targetId.
-            if (data.actType == 3)
+            if (data.actType == TimeLineData.CREATE_OBJ)
             {
                 data.pos = new Vector3();
                 data.pos.x = LuaConfigUtil.getConfigInt(actName, "timeList", i, "pos", 1);
@@ -98,7 +98,7 @@ public class ActingManager {
                 data.objId = LuaConfigUtil.getConfigInt(actName, "timeList", i, "objId");
                 data.dir = LuaConfigUtil.getConfigInt(actName, "timeList", i, "dir");
             }
-            else if (data.actType == 5)
+            else if (data.actType == TimeLineData.MOVE_TO)
             {
                 data.pos = new Vector3();
                 data.pos.x = LuaConfigUtil.getConfigInt(actName, "timeList", i, "pos", 1);
@@ -106,7 +106,7 @@ public class ActingManager {
                 data.pos.z = LuaConfigUtil.getConfigInt(actName, "timeList", i, "pos", 3);
                 data.speed = LuaConfigUtil.getConfigInt(actName, "timeList", i, "speed");
             }
-            else if (data.actType == 1)
+            else if (data.actType == TimeLineData.JUMP_TO_TF)
             {
                 data.tobjId = LuaConfigUtil.getConfigInt(actName, "timeList", i, "tobjId");
                 data.endAct = LuaConfigUtil.getConfigInt(actName, "timeList", i, "endAct");
@@ -124,14 +124,14 @@ public class ActingManager {
                 data.rot.y = LuaConfigUtil.getConfigInt(actName, "timeList", i, "rot", 2);
                 data.rot.z = LuaConfigUtil.getConfigInt(actName, "timeList", i, "rot", 3);
             }
-            else if (data.actType == 2)
+            else if (data.actType == TimeLineData.JUMP_TO_POINT)
             {
                 data.pos = new Vector3();
                 data.pos.x = LuaConfigUtil.getConfigInt(actName, "timeList", i, "pos", 1);
                 data.pos.y = LuaConfigUtil.getConfigInt(actName, "timeList", i, "pos", 2);
                 data.pos.z = LuaConfigUtil.getConfigInt(actName, "timeList", i, "pos", 3);
             }
-            else if (data.actType == 8)
+            else if (data.actType == TimeLineData.SET_ACT)
             {
                 data.action = LuaConfigUtil.getConfigInt(actName, "timeList", i, "action");
                 data.actTime = LuaConfigUtil.getConfigInt(actName, "timeList", i, "actTime");
@@ -139,11 +139,11 @@ public class ActingManager {
                 data.endAct = LuaConfigUtil.getConfigInt(actName, "timeList", i, "endAct");
                 data.endActionName = LuaConfigUtil.getConfigString(actName, "timeList", i, "endActionName");
             }
-            else if (data.actType == 9)
+            else if (data.actType == TimeLineData.LUA_EVENT)
             {
                 data.eventName = LuaConfigUtil.getConfigString(actName, "timeList", i, "eventName");
             }
-            else if (data.actType == 10)
+            else if (data.actType == TimeLineData.OPEN_WIN)
             {
                 // The window name is stored in eventName so OPEN_WIN can pass it as the window id.
                 data.eventName = LuaConfigUtil.getConfigString(actName, "timeList", i, "winName");
@@ -170,7 +170,7 @@ public class ActingManager {
             {
                 if (preLoadList[i].type == 1)
                 {
-                    LoadManager.getInstance().Load(2, preLoadList[i].resName, onDownloaded, null, 50);
+                    LoadManager.getInstance().Load(LoadManager.TYPE_U3D, preLoadList[i].resName, onDownloaded, null, 50);
                 }
             }
 

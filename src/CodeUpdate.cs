@@ -142,7 +142,7 @@ public class CodeUpdate : MonoBehaviour
                 dll_local_url = UrlManager.ResourcesRootPath() + "/";
                 localVersionFile = UrlManager.ResourcesRootPath() + "/codeVersion.txt";
                 packageUrl = UrlManager.GetInlayFilePath("unPackageVersion.txt");
-                MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 1, LoadingScreenData.getData(200, 200, LanUtil.getValue(105012), LoadingScreenData.CLOSE_TIME_3)));
+                MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_OPEN, LoadingScreenData.getData(200, 200, LanUtil.getValue(105012), LoadingScreenData.CLOSE_TIME_3)));
                 if (!Directory.Exists(UrlManager.ResourcesRootPath())) 
 				{
 					Directory.CreateDirectory(UrlManager.ResourcesRootPath());
@@ -211,7 +211,7 @@ public class CodeUpdate : MonoBehaviour
 
     void gotoAutoUpdate() 
     {
-        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2));
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_CLOSE));
         gameObject.AddComponent<GameEnter>();
     }
 
@@ -261,7 +261,7 @@ public class CodeUpdate : MonoBehaviour
                 localDllWww.Dispose();
                 localDllWww = null;
                 StartCoroutine(loadLocalDll(PROTOBUF_SERIA));
-                MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2, LoadingScreenData.getData(100, 25, LanUtil.getValue(105013), LoadingScreenData.CLOSE_TIME_3)));
+                MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_CLOSE, LoadingScreenData.getData(100, 25, LanUtil.getValue(105013), LoadingScreenData.CLOSE_TIME_3)));
             }
             else if (fileName == PROTOBUF_SERIA)
             {
@@ -273,7 +273,7 @@ public class CodeUpdate : MonoBehaviour
                 localDllWww.Dispose();
                 localDllWww = null;
                 StartCoroutine(loadLocalDll(MESSAGE_PROTOBUF));
-                MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2, LoadingScreenData.getData(100, 50, LanUtil.getValue(105013), LoadingScreenData.CLOSE_TIME_3)));
+                MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_CLOSE, LoadingScreenData.getData(100, 50, LanUtil.getValue(105013), LoadingScreenData.CLOSE_TIME_3)));
             }
             else if (fileName == MESSAGE_PROTOBUF)
             {
@@ -285,7 +285,7 @@ public class CodeUpdate : MonoBehaviour
                 localDllWww.Dispose();
                 localDllWww = null;
                 StartCoroutine(loadLocalDll(WORK));
-                MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2, LoadingScreenData.getData(100, 75, LanUtil.getValue(105013), LoadingScreenData.CLOSE_TIME_3)));
+                MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_CLOSE, LoadingScreenData.getData(100, 75, LanUtil.getValue(105013), LoadingScreenData.CLOSE_TIME_3)));
             }
             else if (fileName == WORK)
             {
@@ -293,7 +293,7 @@ public class CodeUpdate : MonoBehaviour
                 localDllWww.assetBundle.Unload(false);
                 localDllWww.Dispose();
                 localDllWww = null;
-                MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2, LoadingScreenData.getData(100, 100, LanUtil.getValue(105013), LoadingScreenData.CLOSE_TIME_3)));
+                MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_CLOSE, LoadingScreenData.getData(100, 100, LanUtil.getValue(105013), LoadingScreenData.CLOSE_TIME_3)));
                 Invoke("gotoAutoUpdate", 0.5f);
             }
         }
@@ -519,7 +519,7 @@ public class CodeUpdate : MonoBehaviour
             currentValue = (int)((loadServerFileIndex / 4.0f) * 100);
             if (currentValue >= 100)
                 currentValue = 100;
-            MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2, LoadingScreenData.getData(100, currentValue, LanUtil.getValue(105014), LoadingScreenData.CLOSE_TIME_3)));
+            MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_CLOSE, LoadingScreenData.getData(100, currentValue, LanUtil.getValue(105014), LoadingScreenData.CLOSE_TIME_3)));
             if (loadServerFileIndex >= 4)
             {
                 loadDllBegin = false;

@@ -35,7 +35,7 @@ public class ConfigManager
 
     public void loadFirstFileList()
     {
-        LoadManager.getInstance().Load(13, UrlManager.GetConfigPath("first"), onFirstFileLoaded, "first");
+        LoadManager.getInstance().Load(LoadManager.TYPE_CONFIG, UrlManager.GetConfigPath("first"), onFirstFileLoaded, "first");
     }
 
     public IConfigDataBase getConfig(string str)
@@ -66,7 +66,7 @@ public class ConfigManager
         }
 
         fileNum = loadList.Count;
-        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 1, LoadingScreenData.getData(fileNum, 0, LanUtil.getValue(105030), 3)));
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_OPEN, LoadingScreenData.getData(fileNum, 0, LanUtil.getValue(105030), LoadingScreenData.CLOSE_TIME_3)));
     }
 
 
@@ -74,12 +74,12 @@ public class ConfigManager
     {
         loadList.Remove(fileName);
         // Progress is loaded out of total, e.g. 10 files with 3 pending shows 7.
-        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 1, LoadingScreenData.getData(fileNum, fileNum - loadList.Count, LanUtil.getValue(105030), 3)));
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_OPEN, LoadingScreenData.getData(fileNum, fileNum - loadList.Count, LanUtil.getValue(105030), LoadingScreenData.CLOSE_TIME_3)));
         if (loadList.Count == 0)
         {
-            MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2));
+            MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_CLOSE));
             AudioManager.play("denglubgm");
-            MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("StartWindow", 1));
+            MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("StartWindow", WinParam.ACTION_OPEN));
             
         }
     }
@@ -91,7 +91,7 @@ public class ConfigManager
         ccbs.callBack = callBack;
         if (fcs.type == FIRSTCSHARP_CONFIG_TYPE)
         {
-            LoadManager.getInstance().Load(13, UrlManager.GetConfigPath(fcs.fileName), onConfigLoaded, ccbs);
+            LoadManager.getInstance().Load(LoadManager.TYPE_CONFIG, UrlManager.GetConfigPath(fcs.fileName), onConfigLoaded, ccbs);
         }
         else
         {
@@ -147,7 +147,7 @@ public class ConfigManager
         if (sencondListStructs.Count > 0 && !hasLoaded)
         {
             fileNum = sencondListStructs.Count;
-            MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 1, LoadingScreenData.getData(fileNum, 0, LanUtil.getValue(105030), 3)));
+            MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_OPEN, LoadingScreenData.getData(fileNum, 0, LanUtil.getValue(105030), LoadingScreenData.CLOSE_TIME_3)));
             for (int i = 0; i < sencondListStructs.Count; i++)
             {
                 loadList.Add(sencondListStructs[i].fileName);
@@ -164,7 +164,7 @@ public class ConfigManager
     private void onSencondLoadedCallBack(string fileName)
     {
         loadList.Remove(fileName);
-        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 1, LoadingScreenData.getData(fileNum, fileNum - loadList.Count, LanUtil.getValue(105030), 3)));
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_OPEN, LoadingScreenData.getData(fileNum, fileNum - loadList.Count, LanUtil.getValue(105030), LoadingScreenData.CLOSE_TIME_3)));
         if (loadList.Count == 0)
         {
             hasLoaded = true;

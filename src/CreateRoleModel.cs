@@ -83,7 +83,7 @@ public class CreateRoleModel
            
             url = UrlManager.fixFileSuffix("/images/loading/res/cj_all");
 
-            MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 1, LoadingScreenData.getData(200, 200, LanUtil.getValue(105032), 3)));
+            MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_OPEN, LoadingScreenData.getData(200, 200, LanUtil.getValue(105032), LoadingScreenData.CLOSE_TIME_3)));
             LoadManager.getInstance().LoadSceneUnity3d(url, loadBodyComplete, null, OnLoadCreateRoleError, OnProcessLoad);
         }
     }
@@ -92,7 +92,7 @@ public class CreateRoleModel
     {
         // Maps load progress from 0..1 onto 5..48 of the loading bar. For example, 0.5 gives 5 +
         // 21 = 26.
-        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 1, LoadingScreenData.getData(100, 5 + (int)(43f * processValue), LanUtil.getValue(105032), 3)));
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_OPEN, LoadingScreenData.getData(100, 5 + (int)(43f * processValue), LanUtil.getValue(105032), LoadingScreenData.CLOSE_TIME_3)));
     }
     string url;
     private void OnLoadCreateRoleError(LoadRequest request)
@@ -112,7 +112,7 @@ public class CreateRoleModel
         }
 
         Debug.LogError(allError);
-        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2));
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_CLOSE));
     }
     U3dLoadParam curParam;
     /// <summary>
@@ -228,7 +228,7 @@ public class CreateRoleModel
             animator.cullingMode = AnimatorCullingMode.AlwaysAnimate;
             roleAnimatorList.Add(animator);
         }
-        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2));
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_CLOSE));
         isLoadComplete = true;
 
         // The callback runs before the first setModel, matching the loaded branch of loadModel.

@@ -77,13 +77,13 @@ public class CreateRoleSceneController
             isLoadEff = false;
             starLoadTime = Time.realtimeSinceStartup;
             urlScene = UrlManager.fixFileSuffix("/images/loading/res/" + createRoleSceneName);
-            MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 1, LoadingScreenData.getData(200, 200, LanUtil.getValue(105032), 3)));
+            MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_OPEN, LoadingScreenData.getData(200, 200, LanUtil.getValue(105032), LoadingScreenData.CLOSE_TIME_3)));
             LoadManager.getInstance().LoadSceneUnity3d(urlScene, OnLoadCreateRoleSceneComplete, null, OnLoadCreateRoleSceneError, OnProcessLoad);
         }
     }
     private void OnProcessLoad(float processValue)
     {
-        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 1, LoadingScreenData.getData(100, 5 + (int)(43f * processValue), LanUtil.getValue(105032), 3)));  
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_OPEN, LoadingScreenData.getData(100, 5 + (int)(43f * processValue), LanUtil.getValue(105032), LoadingScreenData.CLOSE_TIME_3)));  
     }
     private void OnLoadCreateRoleSceneError(LoadRequest request)
     {
@@ -100,7 +100,7 @@ public class CreateRoleSceneController
 
         Debug.LogError(allError);
         // The loading screen closes; a later LoadScene tries again.
-        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2));
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_CLOSE));
     }
     /// <summary>
     /// The scene bundle must be loaded before LoadSceneAsync can find the scene by name. The
@@ -113,7 +113,7 @@ public class CreateRoleSceneController
         FrameTimerManager.getInstance().add("CreateRoleSceneLoad", 0.01f, OnLoadCreateRoleSceneFrame);
         urlEffect = UrlManager.fixFileSuffix("/images/loading/res/cj_scene_efx_all");
         LoadManager.getInstance().LoadSceneUnity3d(urlEffect, loadEffectComplete, null, OnLoadCreateRoleEffError, OnProcessLoad);
-        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 1, LoadingScreenData.getData(200, 200, LanUtil.getValue(105032), 3)));
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_OPEN, LoadingScreenData.getData(200, 200, LanUtil.getValue(105032), LoadingScreenData.CLOSE_TIME_3)));
     }
 
     /// <summary>
@@ -156,7 +156,7 @@ public class CreateRoleSceneController
 
         Debug.LogError(allError);
         // The loading screen closes.
-        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2));
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_CLOSE));
     }
 
     private void loadEffectComplete(LoadRequest lr, System.Object paramObj)
@@ -180,7 +180,7 @@ public class CreateRoleSceneController
             return;
         shuidiEffect = UrlManager.fixFileSuffix("/images/loading/res/xj_lianyi");
         LoadManager.getInstance().LoadSceneUnity3d(shuidiEffect, loadShuidiEffectComplete, null, OnLoadShuidieEffError, OnProcessLoad);
-        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 1, LoadingScreenData.getData(200, 200, LanUtil.getValue(105032), 3)));
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_OPEN, LoadingScreenData.getData(200, 200, LanUtil.getValue(105032), LoadingScreenData.CLOSE_TIME_3)));
     }
     private void OnLoadShuidieEffError(LoadRequest request)
     {
@@ -197,7 +197,7 @@ public class CreateRoleSceneController
 
         Debug.LogError(allError);
         // The loading screen closes.
-        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", 2));
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("LoadingScreenWindow", WinParam.ACTION_CLOSE));
     }
     private void loadShuidiEffectComplete(LoadRequest lr, System.Object paramObj)
     {

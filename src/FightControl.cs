@@ -541,7 +541,7 @@ public class FightControl
 				float tx = (float)(skillData.data.attackDis * Math.Cos(d));
 				float ty = (float)(skillData.data.attackDis * Math.Sin(d));
 				data.targetPoint = new Vector3(tx + startPoint.x, startPoint.y, ty + startPoint.z);
-			} else if (skillData.data.aoeType == 2) {
+			} else if (skillData.data.aoeType == Aoe.SELF) {
 					data.targetPoint = startPoint;
 			}else {
 				if (target != null) {

@@ -172,7 +172,7 @@ public class PlayerData
     {
         RolePlayer roleSelf = ThingUtil.instance.getThingById(GlobalVar.roleId) as RolePlayer;
         // 0 while the role object is not created, as during a scene change.
-        if (roleSelf != null && roleSelf.ac.isDoingAction(2) && roleSelf.ac.getCanDoAction(1))
+        if (roleSelf != null && roleSelf.ac.isDoingAction(ActionState.SKILL) && roleSelf.ac.getCanDoAction(MoveAction.MOVE))
         {
             return roleSelf.fightControl.curSkill;
         }

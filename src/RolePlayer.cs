@@ -91,7 +91,7 @@ public class RolePlayer : UserPlayer {
         {
             // Replays a move that moveTo deferred while act8 or another blocking state was active;
             // cleared after one use so it fires only once.
-            if (ac.getCanDoAction(1))
+            if (ac.getCanDoAction(MoveAction.MOVE))
             {
                 moveTo(delayMoveTarget.targetPos, delayMoveTarget.aav);
                 delayMoveTarget = null;
@@ -156,7 +156,7 @@ public class RolePlayer : UserPlayer {
 
     private void onJoyStopMove(object o)
     {
-        ac.disableActionState(4);
+        ac.disableActionState(MoveAction.JOYMOVE);
         if (!ac.getCanDoAction(6))
         {
         }
@@ -188,7 +188,7 @@ public class RolePlayer : UserPlayer {
         // move at once.
         if (Time.realtimeSinceStartup - _lastStopTime < 1)
         {
-            ac.disableActionState(4);
+            ac.disableActionState(MoveAction.JOYMOVE);
             return;
         }
         if (!anData.getBuffCanDo(BuffManager.BUFF_MOVE))
@@ -536,9 +536,9 @@ public class RolePlayer : UserPlayer {
     //移动到某一点，target为投射到平面上的点[cm,[x,z]]
     public Vector3 moveTo(Vector3 target, ArriveActionVo actionVo = null)
     {
-        // An ongoing action 1 refuses new targets outright, while a merely blocked action 1 stores
-        // the target in delayMoveTarget, which frameScript replays once moving is allowed again.
-        if (ac.isDoingAction(1))
+        // A jump in progress refuses new targets outright, while a merely blocked move stores the
+        // target in delayMoveTarget, which frameScript replays once moving is allowed again.
+        if (ac.isDoingAction(ActionState.JUMP))
         {
             return Vector3.zero;
         }
@@ -547,7 +547,7 @@ public class RolePlayer : UserPlayer {
         {
             return Vector3.zero;
         }
-        if (!ac.getCanDoAction(1))
+        if (!ac.getCanDoAction(MoveAction.MOVE))
         {
             delayMoveTarget = new DelayMoveTarget();
             delayMoveTarget.targetPos = target;
@@ -763,7 +763,7 @@ public class RolePlayer : UserPlayer {
     {
         base.animalMove(deltaTime);
         //看一下是否是makeUpToAct8中断状态
-        if (curAction == 0 && ac.isDoingAction(8))
+        if (curAction == Model_actName.STAND && ac.isDoingAction(ActionState.KONGJU))
         {
             ac.disableActionState(ActionState.KONGJU);
             //取得当前角色的地图格子

@@ -30,6 +30,6 @@ public class StartWindow : Window
 
     private void onNotice(GameObject go)
     {
-        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("AnnouncementWindow", 1));
+        MsgUtil.callFunc("WIN_SHOW_HIDE", WinParam.getWinParam("AnnouncementWindow", WinParam.ACTION_OPEN));
     }
 }

@@ -314,7 +314,7 @@ public class UIEffect:UIComponent
         }
     }
 
-    public void SetRenderQueue(SimpleComponent sc,int offset = 1,int sortType = 2,bool resizePariticl = true){
+    public void SetRenderQueue(SimpleComponent sc,int offset = 1,int sortType = NormalSort,bool resizePariticl = true){
         this.resizePariticl = resizePariticl;
         SetRenderQueue(sc,offset,sortType);
     }
