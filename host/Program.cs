@@ -1,6 +1,6 @@
 // The start: does Unity's part and no more. Sets the engine's paths and platform, creates the object that
 // carries CodeUpdate and runs the player loop until stopped. A line on stdin "Type.method [args]" calls that
-// public static method (or the method on Type.getInstance()) between frames, to drive jobs after the start;
+// public static method (or the method on Type.getInstance()) between frames, to drive the game after the start;
 // "click PATH" clicks the UI object at that path as NGUI does.
 using System;
 using System.Collections.Concurrent;

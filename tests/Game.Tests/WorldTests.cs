@@ -288,7 +288,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void PlayerDataJob()
+    public void PlayerDataKeepsSettingsAndSelectionAndTellsTheMovableSkill()
     {
         RolePlayer r = Enter();
         PlayerData pd = PlayerData.getInstance();
@@ -311,7 +311,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void CalDistanceJob()
+    public void CalDistanceMeasuresTwoClicksAndShowsTheRadiusCircle()
     {
         RolePlayer r = Enter();
         List<object> s = On("START_POINT"), e = On("END_POINT"), d = On("POINT_DIS");
@@ -332,7 +332,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void ShakeJob()
+    public void CameraFollowsThePlayerAndShakesUnlessSwitchedOff()
     {
         RolePlayer r = Enter(2000);
         List<object> end = On("MOVE_END");
