@@ -21,7 +21,7 @@ public class CalDistanceMananger
     private GameObject endObj;
     private GameObject circleObj;
     private int checkNum = 0;
-    private Vector3 lp = new Vector3();
+    private Vector3 startPoint = new Vector3();
 
 
     public void startDis(bool val)
@@ -88,23 +88,23 @@ public class CalDistanceMananger
         }
     }
 
-    public void setPos(Vector3 t2)
+    public void setPos(Vector3 pos)
     {
         // Converts to pixel units; the start point is truncated to whole values.
-        t2 = t2 * 100;
+        pos = pos * 100;
 
         if (checkNum == 0)
         {
-            lp.Set((int)t2.x, (int)t2.y, (int)t2.z);
+            startPoint.Set((int)pos.x, (int)pos.y, (int)pos.z);
             checkNum++;
-            MsgUtil.callFunc("START_POINT", (int)t2.x + ", " + (int)t2.y + ", " + (int)t2.z);
+            MsgUtil.callFunc("START_POINT", (int)pos.x + ", " + (int)pos.y + ", " + (int)pos.z);
 
             if (startObj == null)
             {
                 startObj = ceateCube();
             }
             startObj.SetActive(true);
-            startObj.transform.localPosition = t2 / 100f;
+            startObj.transform.localPosition = pos / 100f;
 
             if (endObj != null)
             {
@@ -114,10 +114,10 @@ public class CalDistanceMananger
         else
         {
             checkNum = 0;
-            MsgUtil.callFunc("END_POINT", (int)t2.x + ", " + (int)t2.y + ", " + (int)t2.z);
+            MsgUtil.callFunc("END_POINT", (int)pos.x + ", " + (int)pos.y + ", " + (int)pos.z);
             // The end point is not truncated, so the distance mixes an integer start with a
             // fractional end before being cast.
-            int dis = (int)Vector3.Distance(t2, lp);
+            int dis = (int)Vector3.Distance(pos, startPoint);
             MsgUtil.callFunc("POINT_DIS", dis);
 
             if (endObj == null)
@@ -125,7 +125,7 @@ public class CalDistanceMananger
                 endObj = ceateCube();
             }
             endObj.SetActive(true);
-            endObj.transform.localPosition = t2 / 100f;
+            endObj.transform.localPosition = pos / 100f;
         }
     }
 

@@ -186,43 +186,43 @@ public class CreateRoleModel
         }
 
         AnimationListener listener = null;
-        GameObject go1 = null;
-        GameObject go2 = null;
-        GameObject go3 = null;
+        GameObject actionObj = null;
+        GameObject camActionObj = null;
+        GameObject effectObj = null;
         Animator animator = null;
         for (int i = 1; i < 4; i++)
         {
             switch (i)
             {
                 case 1:
-                    go1 = zs.Find("zs_Action").gameObject;
-                    go2 = zs.Find("zs_camAction").gameObject;
-                    go3 = zs.Find("effect").gameObject;
+                    actionObj = zs.Find("zs_Action").gameObject;
+                    camActionObj = zs.Find("zs_camAction").gameObject;
+                    effectObj = zs.Find("effect").gameObject;
                     break;
                 case 2:
-                    go1 = fs.Find("fs_Action").gameObject;
-                    go2 = fs.Find("fs_camAction").gameObject;
-                    go3 = fs.Find("effect").gameObject;
+                    actionObj = fs.Find("fs_Action").gameObject;
+                    camActionObj = fs.Find("fs_camAction").gameObject;
+                    effectObj = fs.Find("effect").gameObject;
                     break;
                 case 3:
-                    go1 = qs.Find("qs_Action").gameObject;
-                    go2 = qs.Find("qs_camAction").gameObject;
-                    go3 = qs.Find("effect").gameObject;
+                    actionObj = qs.Find("qs_Action").gameObject;
+                    camActionObj = qs.Find("qs_camAction").gameObject;
+                    effectObj = qs.Find("effect").gameObject;
                     break;
             }
-            showList.Add(go2);
-            effectList.Add(go3);
-            actionList.Add(go1); 
-            listener = go1.GetComponent<AnimationListener>();
+            showList.Add(camActionObj);
+            effectList.Add(effectObj);
+            actionList.Add(actionObj); 
+            listener = actionObj.GetComponent<AnimationListener>();
             if (listener == null)
             {
-                listener = go1.AddComponent<AnimationListener>();
+                listener = actionObj.AddComponent<AnimationListener>();
             }
             // Any role finishing its animation clears bShowAction, which lets rotation work again.
             listener.onExitAnimation = onExitAnimation;
             listenerList.Add(listener);
 
-            animator = go1.GetComponent<Animator>();
+            animator = actionObj.GetComponent<Animator>();
             // AlwaysAnimate keeps the animation running even when the model is off-camera or
             // culled.
             animator.cullingMode = AnimatorCullingMode.AlwaysAnimate;

@@ -128,8 +128,8 @@ public class CreateRoleSceneController
            
             if (async.isDone)
             {
-                float deltaTime2 = Time.realtimeSinceStartup - starLoadTime;
-                if (deltaTime2 >= 2)
+                float elapsed = Time.realtimeSinceStartup - starLoadTime;
+                if (elapsed >= 2)
                 {
                     UnityEngine.SceneManagement.Scene scene = UnityEngine.SceneManagement.SceneManager.GetSceneByName(createRoleSceneName);
                     UnityEngine.SceneManagement.SceneManager.SetActiveScene(scene);

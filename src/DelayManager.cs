@@ -11,7 +11,7 @@ public class DelayManager
     /// With 0.08 seconds, ten queued calls take about 0.8 seconds.
     /// </summary>
     private const float INTERVAL = 0.08f;
-    private const float INTERVAL2 = 0.02f;
+    private const float EFFECT_INTERVAL = 0.02f;
 
     static private DelayManager _instance;
 
@@ -25,7 +25,7 @@ public class DelayManager
     }
 
     private float lastTime = 0f;
-    private float lastTime2 = 0f;
+    private float lastEffectTime = 0f;
     private bool isRunning = false;
     private List<VoidCallback> objList = new List<VoidCallback>();
     private List<VoidCallback> effectList = new List<VoidCallback>();
@@ -63,9 +63,9 @@ public class DelayManager
             vc();
         }
 
-        if (Time.realtimeSinceStartup - lastTime2 > INTERVAL2 && effectList.Count > 0)
+        if (Time.realtimeSinceStartup - lastEffectTime > EFFECT_INTERVAL && effectList.Count > 0)
         {
-            lastTime2 = Time.realtimeSinceStartup;
+            lastEffectTime = Time.realtimeSinceStartup;
             vc = effectList[0];
             effectList.RemoveAt(0);
             vc();

@@ -193,13 +193,13 @@ public class UIEffect:UIComponent
         if(effectObj == null || slp == null) return ;
         if(_gray)
         {
-            Shader sshtmp = slp.getShader(_grayShader);
-            if(null != sshtmp)
+            Shader grayShader = slp.getShader(_grayShader);
+            if(null != grayShader)
             {
                 if(_particalGray){
-                    EffectUitl.setShader(effectObj.transform,shaderDic, sshtmp,0, null,false,slp.getShader("Particle_Gray"));
+                    EffectUitl.setShader(effectObj.transform,shaderDic, grayShader,0, null,false,slp.getShader("Particle_Gray"));
                 }else{
-                    EffectUitl.setShader(effectObj.transform,shaderDic, sshtmp,0, null,false);
+                    EffectUitl.setShader(effectObj.transform,shaderDic, grayShader,0, null,false);
                 }
             }
         }
