@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Spreads queued callbacks over time. Each list runs at most one call per INTERVAL, so a burst of
-/// work is spread across frames.
+/// Spreads queued callbacks over time. The object list runs at most one call per INTERVAL and the
+/// effect list one per EFFECT_INTERVAL, so a burst of work is spread across frames.
 /// </summary>
 public class DelayManager
 {
